@@ -1,0 +1,20 @@
+// Stand-in for the engine's script attributes (inspector and menu hints carry what they are given; AddComponent
+// honours RequireComponent).
+using System;
+namespace UnityEngine;
+
+[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public sealed class RequireComponent : Attribute
+{
+    public Type m_Type0, m_Type1, m_Type2;
+    public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+    public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+    public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+}
