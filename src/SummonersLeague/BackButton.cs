@@ -13,7 +13,7 @@ namespace SummonersLeague
         [SerializeField]
         private Button backbutton;
 
-        private event Action onClick;
+        private event System.Action onClick;
 
         private void Start()
         {

@@ -6,8 +6,8 @@ namespace SummonersLeague
     {
         public void HookupToSpell(GameObject spellGO)
         {
-            Spell spell;
-            if (SummonersLeague.Utils.General.GetComponent(out spell, spellGO))
+            Spell spell = null;
+            if (SummonersLeague.Utils.General.GetComponent(ref spell, spellGO))
             {
                 // The health argument is ignored; any death of this spell hides this object, and
                 // the handler stays subscribed after that.

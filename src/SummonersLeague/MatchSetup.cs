@@ -84,12 +84,12 @@ namespace SummonersLeague
         }
         private bool isSettingsSet = false;
 
-        public event Action OnMatchStartingCallback;
-        public event Action OnMatchStartedCallback;
+        public event System.Action OnMatchStartingCallback;
+        public event System.Action OnMatchStartedCallback;
         public event Action<bool> OnMatchOverCallback;
 
-        event Action _onMenuCallback;
-        public event Action OnMenuCallback
+        event System.Action _onMenuCallback;
+        public event System.Action OnMenuCallback
         {
             add
             {

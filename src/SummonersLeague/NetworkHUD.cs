@@ -277,7 +277,6 @@ namespace SummonersLeague
 
         private void ConnectToServer(UnityEngine.Networking.Match.MatchInfoSnapshot match)
         {
-            UnityEngine.Network.TestConnection();
 
             this.netManager.matchName = match.name;
             // The manager's match name and size are copied from the chosen match before the join

@@ -226,7 +226,7 @@ namespace SummonersLeague
             // Only the first call has any effect, so the destroy handler below is added once.
             if (isAlive)
             {
-                isAlive = false;
+                NetworkisAlive = false;
 
                 // Runs when DestroySpell fires. The object is deactivated rather than destroyed.
                 destroyCallback += (go) =>
@@ -355,6 +355,23 @@ namespace SummonersLeague
         }
 
         #endregion
+
+        #region Generated Code
+        public bool NetworkisAlive
+        {
+            get { return isAlive; }
+            set
+            {
+                if (NetworkServer.localClientActive && !syncVarHookGuard)
+                {
+                    syncVarHookGuard = true;
+                    OnUpdateIsAlive(value);
+                    syncVarHookGuard = false;
+                }
+                SetSyncVar(value, ref isAlive, 4u);
+            }
+        }
+        #endregion
         
         #region Methods
             
@@ -387,9 +404,9 @@ namespace SummonersLeague
 
                     int? key = null;
 
-                    foreach (KeyValuePair<int, Action.Action> action in group)
+                    foreach (KeyValuePair<int, IGroupedAction> action in group)
                     {
-                        if (action.Value.data.type == actionData.type)
+                        if (((Action.Action)action.Value).data.type == actionData.type)
                         {
                             key = action.Key;
                             break;

@@ -449,7 +449,7 @@ namespace SummonersLeague
             {
                 result += General.PadWithCharacter(" CastZones ", '-', 30) + "\n";
 
-                foreach (string zone in CastZones)
+                foreach (ZoneManager.Zone zone in CastZones)
                 {
                     result += zone + "\n";
                 }

@@ -293,7 +293,7 @@ namespace SummonersLeague
 			}
 
 			Action.Parameter parameter	= Action.Action.StringToParameter(attribute.Name);
-			if (parameter != Action.Parameter.Unknown)
+			if (parameter != Action.Parameter.None)
 			{
 				data.parameters[parameter] = parameterValue;
 			}

@@ -11,6 +11,9 @@ namespace SummonersLeague
     /// </summary>
     public class SummonerDesigner : MonoBehaviour
     {
+        public enum Design { NoCape = 1, NoHat = 2, Complete = 3 }
+        public enum Color { Blue, Green, Red }
+
         [SerializeField]
         private bool UseBigTextures;
         [SerializeField]

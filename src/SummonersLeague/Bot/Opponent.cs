@@ -18,7 +18,7 @@ namespace SummonersLeague.Bot
         float castSpellTime = 0.5f;
         float triggerAbilitiesTime = 0.7f;
         bool initialized = false;
-        Bot bot;
+        BaseBot bot;
 
         public PlayerNetwork PlayerNetwork
         {

@@ -20,7 +20,7 @@ namespace SummonersLeague.Menu
         }
         public Type panelType = MenuPanel.Type.MainScreen;
 
-        public event Action OnMenuPanelActivated;
+        public event System.Action OnMenuPanelActivated;
 
         private void Awake()
         {

@@ -6,7 +6,7 @@ namespace SummonersLeague.Menu
 {
     public class SpellCardInfoPanel : MonoBehaviour
     {
-        SpellData curData = null;
+        SpellData curData;
         [Header("Info elements")]
         [SerializeField]
         protected Image spellCard;

@@ -58,7 +58,7 @@ namespace SummonersLeague.Onboarding.Tutorial
         private Spell opponentSummoner;
         private Spell mySummoner;
 
-        public event Action OnTutorialSectionOver;
+        public event System.Action OnTutorialSectionOver;
 
         #region MESSAGE PARSING
 

@@ -18,7 +18,7 @@ namespace SummonersLeague.Onboarding.Tutorial
         [SerializeField] private Text speechBubbleText;
 
         protected CoroutineWrapper tutorialTextRoutine;
-        private event Action OnClickHandler;
+        private event System.Action OnClickHandler;
 
         #region Initialization.
 
@@ -84,12 +84,12 @@ namespace SummonersLeague.Onboarding.Tutorial
             return tutorialTextRoutine;
         }
 
-        public void RegisterOnClickHandler(Action onClickHandler)
+        public void RegisterOnClickHandler(System.Action onClickHandler)
         {
             OnClickHandler += onClickHandler;
         }
 
-        public void UnregisterOnClickHandler(Action onClickHandler)
+        public void UnregisterOnClickHandler(System.Action onClickHandler)
         {
             OnClickHandler -= onClickHandler;
         }
