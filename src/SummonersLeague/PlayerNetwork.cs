@@ -59,6 +59,7 @@ namespace SummonersLeague {
             if (isLocalPlayer) {
                 PlayerNetwork localplayer = this;
                 ProfileManager.Instance.playerNet = localplayer;
+                NetworkHUD.Instance.OnClientConnected();
                 creatureFactory.RegisterAllPrefabs();
 
                 if (!isServer) {
@@ -102,13 +103,13 @@ namespace SummonersLeague {
                 result = false; return false;
             }
 
-            SummonersLeague.XML.XMLParser parser = ProfileManager.Instance.xmlParser;
+            XMLParser parser = ProfileManager.Instance.xmlParser;
 
             if (!parser.Spells.ContainsKey(id)) {
                 result = true; return false;  //NOT OUR FAULT: spell wasn't in there.. whatever
             }
 
-            SummonersLeague.XML.SpellData spellInfo = parser.Spells[id];
+            SpellData spellInfo = parser.Spells[id];
 
             if ( !spellInfo.isCastable) {
                 result = true; return false; //NOT OUR FAULT: passive etc
@@ -123,7 +124,7 @@ namespace SummonersLeague {
         }
 
         public bool CastDeckSpell (int deckCardNumber, RaycastHit rayHit) {
-            SummonersLeague.XML.SpellData data = deck.GetCardSpell (deckCardNumber);
+            SpellData data = deck.GetCardSpell (deckCardNumber);
             bool result = CastSpell (data.id, rayHit);
             if (result) {
                 deck.DrawNewCard (deckCardNumber);
@@ -137,7 +138,7 @@ namespace SummonersLeague {
                     result = CastMinion (id, rayHit.point);
                 }
             } else {
-                SummonersLeague.XML.SpellData data = ProfileManager.Instance.xmlParser.Spells[id];
+                SpellData data = ProfileManager.Instance.xmlParser.Spells[id];
                 if ((data == ValidTarget.Minion && rayHit.collider.CompareTag ("Minion")) ||
                     (data == ValidTarget.Summoner && rayHit.collider.CompareTag ("Summoner"))) {
                     Unit target = rayHit.transform.gameObject.GetComponent<Unit> ();
@@ -153,7 +154,7 @@ namespace SummonersLeague {
 
 
         public bool CastDeckSupport (int deckCardNumber, Unit target) {
-            SummonersLeague.XML.SpellData data = deck.GetCardSpell (deckCardNumber);
+            SpellData data = deck.GetCardSpell (deckCardNumber);
             bool result = CastSupport (data.id, target);
             if (result) {
                 deck.DrawNewCard (deckCardNumber);
@@ -173,7 +174,7 @@ namespace SummonersLeague {
 
 
         public bool CastDeckSupport (int deckCardNumber, Vector3 position) {
-            SummonersLeague.XML.SpellData data = deck.GetCardSpell (deckCardNumber);
+            SpellData data = deck.GetCardSpell (deckCardNumber);
             bool result = CastSupport (data.id, position);
             if (result) {
                 deck.DrawNewCard (deckCardNumber);
@@ -193,7 +194,7 @@ namespace SummonersLeague {
 
 
         public bool CastDeckMinion (int deckCardNumber, Vector3 pos) {
-            SummonersLeague.XML.SpellData data = deck.GetCardSpell (deckCardNumber);
+            SpellData data = deck.GetCardSpell (deckCardNumber);
             bool result = CastMinion (data.id, pos);
             if (result) {
                 deck.DrawNewCard (deckCardNumber);
