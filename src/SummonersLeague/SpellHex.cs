@@ -26,7 +26,8 @@ namespace SummonersLeague {
             // The id is kept even when the catalogue has no such spell.
             this.id = id;
             Dictionary<int, SpellData> spells = ProfileManager.Instance.xmlParser.GetSpells();
-            if (spells.ContainsKey(id)) {
+            if (spells.ContainsKey(id) && ResourceManager.Instance.SquareSpellSprites.ContainsKey(id)) {
+                SpellImage.sprite = ResourceManager.Instance.SquareSpellSprites[id];
             }
         }
 

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+namespace SummonersLeague.Onboarding.Tutorial
+{
+    /// <summary>
+    /// Runs the in-match tutorial through the TutorialPanel in a match against the tutorial bot,
+    /// and keeps the player's tutorial level in PlayerPrefs.
+    /// </summary>
+    public partial class TutorialManager : MonoBehaviour
+    {
+        [SerializeField] private TutorialPanel tutorialPanel;
+
+        private const string TUTORIAL_LEVEL = "TUTORIAL_LEVEL";
+
+        /// <summary>
+        /// A new save starts at the in-match drag tutorial.
+        /// </summary>
+        public static TutorialLevel Level
+        {
+            get { return (TutorialLevel)PlayerPrefs.GetInt(TUTORIAL_LEVEL, (int)TutorialLevel.DRAG_TUTORIAL); }
+            set
+            {
+                PlayerPrefs.SetInt(TUTORIAL_LEVEL, (int)value);
+                PlayerPrefs.Save();
+            }
+        }
+
+        private void Start()
+        {
+            if (MatchSetup.Instance == null || MatchSetup.Instance.BotOpponentSettings == null ||
+                MatchSetup.Instance.BotOpponentSettings.Value.botType != Bot.Type.Tutorial)
+                return;
+
+            // The tutorial point's bot only starts playing through the tutorial's scripts, so the
+            // tutorial runs in every match against it.
+            tutorialPanel.OnTutorialSectionOver += OnTutorialSectionOver;
+            GameManager.SafeGetGameManager(gm =>
+            {
+                if (gm.matchStarted)
+                    ShowTutorial();
+                else
+                    gm.MatchStartCallback += ShowTutorial;
+            });
+        }
+
+        private void ShowTutorial()
+        {
+            GameManager.Instance.MatchStartCallback -= ShowTutorial;
+            tutorialPanel.Show(TutorialLevel.DRAG_TUTORIAL);
+        }
+
+        private void OnTutorialSectionOver()
+        {
+            tutorialPanel.OnTutorialSectionOver -= OnTutorialSectionOver;
+            Level = TutorialLevel.DONE;
+            tutorialPanel.Hide();
+        }
+    }
+}
