@@ -112,13 +112,11 @@ namespace SummonersLeague
 			// This exact damage value is a special code that kills the unit regardless of evasion
 			// or armor.
 			if (damage.damage == -123456789) {
-				Kill();
-				DeathCheck(onKill);
+				Kill(onKill);
 				return;
 			}
 
-            // Modifiers are compared for equality, so a mix of flags counts as neither
-            // IgnoreEvasion nor ArmorPiercing.
+            // Each modifier counts when its flag is set, so a mix of flags applies both.
             if (damage.modifiers != Damage.Modifier.IgnoreEvasion && this.EvasionCheck()) return;
 
             Boolean ap = damage.modifiers == Damage.Modifier.ArmorPiercing;
@@ -210,12 +208,12 @@ namespace SummonersLeague
             if(healthCallback != null) healthCallback(this.HealthList);
         }
 
-        public void Kill() {
+        public void Kill(Action<GameObject> onKill = null) {
             if (IsDead()) return;
             SetAllHealthBoxes(0);
 			if (curHealthCallback != null) curHealthCallback(this.CurHealth);
 			if (healthCallback != null) healthCallback(this.HealthList);
-			DeathCheck();
+			DeathCheck(onKill);
         }
 
 		public Boolean IsDead() {

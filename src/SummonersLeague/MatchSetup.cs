@@ -58,7 +58,7 @@ namespace SummonersLeague
             }
             set
             {
-                matchRewards = value;
+                matchRewards = new List<int>(value);
                 RemoveAlreadyUnlockedSpells(ref matchRewards);
             }
         }
@@ -71,7 +71,7 @@ namespace SummonersLeague
         {
             get
             {
-                return botOpponentSettings;
+                return isSettingsSet ? botOpponentSettings : (BotSettings?)null;
             }
             set
             {

@@ -263,9 +263,9 @@ public class MenuSpellCard : MonoBehaviour {
 
     public void SetLocked(bool locked)
     {
-        this.locked = locked;
-
         SetActive(false);
+
+        this.locked = locked;
 
         spellCardImage.material = locked ? lockedMaterial : selectedMaterial;
 

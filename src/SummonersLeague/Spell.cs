@@ -60,7 +60,8 @@ namespace SummonersLeague
         #region Properties
 
 
-        public SpellData Data { get { return sdHandler != null ? sdHandler.SData : Data; } set { if (sdHandler != null) { sdHandler.SData = value; } else Data = value; } }
+        private SpellData data;
+        public SpellData Data { get { return sdHandler != null ? sdHandler.SData : data; } set { if (sdHandler != null) { sdHandler.SData = value; } else data = value; } }
 
         /// <summary>
         /// The callback fires only for a non-null target that differs from the current one.

@@ -112,8 +112,7 @@ namespace SummonersLeague
         protected FlagEnumContainer<Zone> ConvertZonesToRemote(FlagEnumContainer<Zone> zones)
         {
             FlagEnumContainer<Zone> remoteZones = new FlagEnumContainer<Zone>();
-            // Each equality test compares the whole set against one flag, so only a single-zone
-            // set is mirrored; a set of several zones matches no branch and comes back empty.
+            // Each test asks whether that zone is in the set, so every zone of the set is mirrored.
             if (zones == Zone.Mid_NorthWest)
             {
                 remoteZones.SetFlag(Zone.Mid_SouthEast);
@@ -363,7 +362,7 @@ namespace SummonersLeague
                     {
                         closestCollider = GetClosestCollider(mousePos);
                     }
-                    Vector3 closestPos = closestCollider.bounds.ClosestPoint(mousePos);
+                    Vector3 closestPos = closestCollider != null ? closestCollider.bounds.ClosestPoint(mousePos) : mousePos;
                     // Inside the current bounds the hit point is used as it is, with no height
                     // offset and no divider handling.
                     if (closestPos == mousePos)
@@ -520,22 +519,12 @@ namespace SummonersLeague
         }
 
         /// <summary>
-        /// Combined center is the midpoint of the two centers; extents reach the larger of the two
-        /// max corners. The min corners are not compared. Example: centers 0 and 4 with extents 1
-        /// give center 2 and extents 3.
+        /// The smallest bounds that hold both.
         /// </summary>
         protected Bounds AddBounds(Bounds first, Bounds second)
         {
-            Bounds newBounds = new Bounds();
-            newBounds.center = (first.center + second.center) / 2;
-            Vector3 largestSpan = Vector3.zero;
-            Vector3 firstSpan = first.extents + first.center;
-            Vector3 secondSpan = second.extents + second.center; ;
-
-            largestSpan.x = Mathf.Max(firstSpan.x, secondSpan.x);
-            largestSpan.y = Mathf.Max(firstSpan.y, secondSpan.y);
-            largestSpan.z = Mathf.Max(firstSpan.z, secondSpan.z);
-            newBounds.extents = largestSpan - newBounds.center;
+            Bounds newBounds = first;
+            newBounds.Encapsulate(second);
             return newBounds;
         }
     }

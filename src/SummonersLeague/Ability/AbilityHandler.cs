@@ -226,7 +226,7 @@ namespace SummonersLeague.Ability
         }
 
         private void NewUnit(Spell unit) {
-            if (unit != _spell.gameObject) {
+            if (unit != _spell) {
                 SafeEventCall(onNewUnit, unit, _spell);
             }
         }

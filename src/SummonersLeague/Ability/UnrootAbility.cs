@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.Networking;
 using SummonersLeague.Utils;
 
 namespace SummonersLeague.Ability
@@ -81,7 +82,7 @@ namespace SummonersLeague.Ability
             if (!_info.parameters.TryGetValue("ManaBoost", out cost))
                 cost = 1.15f;
 
-            ProfileManager.Instance.playerNet.manabar.ManaRate /= cost;
+            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate /= cost;
             awakeningRef = new PoolableReference<AudioObject>(AudioController.Play("Timberhulk_awakening"));
         }
 
@@ -108,7 +109,7 @@ namespace SummonersLeague.Ability
             if (!_info.parameters.TryGetValue("ManaBoost", out cost))
                 cost = 1.15f;
 
-            ProfileManager.Instance.playerNet.manabar.ManaRate *= cost;
+            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate *= cost;
         }
     }
 }

@@ -53,21 +53,14 @@ namespace SummonersLeague.Action
 			base.Init(ref self);
 		}
 
-		/// <summary>
-		/// Ranks are used as indices 0..Count-1, so ranks must be contiguous from zero for each
-		/// child to be reached.
-		/// </summary>
 		public override bool Act()
 		{
 			bool actEnd = false;
 			for (int i = 0; i < actions.Count; i++)
 			{
-				if (actions.ContainsKey(i))
-				{
-					actions[i].OnEntered();
-				}
+				actions.Values[i].OnEntered();
 
-				if (actions[i].Act())
+				if (actions.Values[i].Act())
 				{
 					actEnd = true;
 					break;

@@ -172,6 +172,9 @@ namespace SummonersLeague.Action
             }
             else
             {
+                Health.Damage damage = new Health.Damage { damage = isHealer ? -self.Data.dmg : self.Data.dmg };
+                if (isHealer) damage.modifiers.SetFlag(Health.Damage.Modifier.IgnoreEvasion);
+                self.Target.Health.DoDamage(damage);
                 OnProjectileHit(self.Target.gameObject);
             }
         }

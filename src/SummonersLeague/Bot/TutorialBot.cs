@@ -48,9 +48,7 @@ namespace SummonersLeague.Bot
 
             if (noAvailableUnits && (lastTimeSpawned + timeBetweenSpawns < Time.timeSinceLevelLoad) && opponent.PlayerNetwork.deck.Hand.Count > 0)
             {
-                // The exclusive upper bound minus one never picks the last card in the hand, and
-                // with one card it always picks index 0.
-                int index = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count - 1)];
+                int index = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count)];
                 if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(index))
                 {
                     SpellData spellData = ProfileManager.Instance.xmlParser.Spells[index];

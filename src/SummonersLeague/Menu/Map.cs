@@ -107,13 +107,11 @@ public class Map : MonoBehaviour {
             mapPoints[i].OnClickCallback += OnMapPointPressed;
             mapPoints[i].OnPressedCallback += HideStartButton;
 
-            // lastUnlocked counts from 1 while the point list is 0-based, so point lastUnlocked -
-            // 1 is the current one.
-            if (i == lastUnlocked - 1)
+            if (i == lastUnlocked)
             {
                 mapPoints[i].CurrentState = MapPoint.State.Current;
             }
-            else if (i < lastUnlocked - 1)
+            else if (i < lastUnlocked)
             {
                 mapPoints[i].CurrentState = MapPoint.State.Unlocked;
             }
@@ -142,11 +140,11 @@ public class Map : MonoBehaviour {
     {
         for (var i = 0; i < mapPoints.Count; i++)
         {
-            if (i == lastUnlocked - 1)
+            if (i == lastUnlocked)
             {
                 mapPoints[i].CurrentState = MapPoint.State.Current;
             }
-            else if (i < lastUnlocked - 1)
+            else if (i < lastUnlocked)
             {
                 mapPoints[i].CurrentState = MapPoint.State.Unlocked;
             }
@@ -163,9 +161,8 @@ public class Map : MonoBehaviour {
 
         for (var i = 0; i < mapPoints.Count; i++) 
         {
-            // selected is stored 1-based here, matching lastUnlocked; a point outside the list
-            // leaves selected unchanged.
-            if (mapPoints[i] == mapPoint) { selected = i + 1; break; }
+            // A point outside the list leaves selected unchanged.
+            if (mapPoints[i] == mapPoint) { selected = i; break; }
         }
 
         UpdateSelected(selected);

@@ -122,11 +122,11 @@ namespace SummonersLeague.Menu.Onboarding
         }
 
         /// <summary>
-        /// Equipment is neither applied nor saved, so the SUMMONER_EQUIPMENT key is only present if
-        /// written elsewhere.
+        /// Only stored; nothing here changes the displayed summoner.
         /// </summary>
         public void SetWizardEquipment(Equipment equipment)
         {
+            PlayerPrefs.SetInt("SUMMONER_EQUIPMENT", (int)equipment);
         }
 
         /// <summary>
