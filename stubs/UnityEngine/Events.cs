@@ -15,6 +15,8 @@ public class PersistentCall
 {
     public Object target;
     public string methodName;
+    public bool hasArgument;
+    public object argument;
 }
 
 [Serializable]
@@ -24,14 +26,17 @@ public abstract class UnityEventBase
     [NonSerialized] protected List<Delegate> listeners = new();
     /// <summary>Host-facing: wires target.methodName the way a scene or prefab file does.</summary>
     public void AddPersistentListener(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+    /// <summary>Host-facing: as above, with the fixed argument a scene file gives the call (a bool, int, string or Object).</summary>
+    public void AddPersistentListener(Object target, string methodName, object argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
     public void RemoveAllListeners() => listeners.Clear();
     protected void InvokeAll(params object[] args)
     {
         foreach (var call in m_PersistentCalls.Where(c => c.target != null).ToArray())
         {
-            MethodInfo m = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length <= args.Length) ?? throw new MissingMethodException(call.target.GetType().Name, call.methodName);
-            m.Invoke(call.target, args.Take(m.GetParameters().Length).ToArray());
+            object[] a = call.hasArgument ? new[] { call.argument } : args;
+            MethodInfo m = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(x => x.Name == call.methodName && !x.IsGenericMethod && (call.hasArgument ? x.GetParameters().Length == 1 : x.GetParameters().Length <= args.Length)) ?? throw new MissingMethodException(call.target.GetType().Name, call.methodName);
+            m.Invoke(m.IsStatic ? null : call.target, a.Take(m.GetParameters().Length).ToArray());
         }
         foreach (var l in listeners.ToArray()) l.DynamicInvoke(args);
     }
