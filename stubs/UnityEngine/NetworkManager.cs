@@ -93,9 +93,12 @@ public class NetworkManager : MonoBehaviour
         StopMatchMaker();
         ClientScene.DestroyAllClientObjects();
         ClientScene.Reset();
-        if (!string.IsNullOrEmpty(offlineScene) && offlineScene != SceneManager.GetActiveScene().name) SceneManager.LoadScene(offlineScene);
+        // The host's server half may have queued the same change already.
+        if (!string.IsNullOrEmpty(offlineScene) && offlineScene != SceneManager.GetActiveScene().name && offlineScene != networkSceneName) SceneManager.LoadScene(offlineScene);
+        networkSceneName = null;
     }
-    public virtual void ServerChangeScene(string newSceneName) => SceneManager.Load(newSceneName, LoadSceneMode.Single, () => OnServerSceneChanged(newSceneName));
+    public static string networkSceneName;
+    public virtual void ServerChangeScene(string newSceneName) { networkSceneName = newSceneName; SceneManager.Load(newSceneName, LoadSceneMode.Single, () => OnServerSceneChanged(newSceneName)); }
 
     public void StartMatchMaker() => matchMaker = gameObject.AddComponent<NetworkMatch>();
     // Leaves the current match at the matchmaker and drops the matchmaker.
