@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace SummonersLeague.Onboarding.Tutorial
@@ -46,14 +47,28 @@ namespace SummonersLeague.Onboarding.Tutorial
         private void ShowTutorial()
         {
             GameManager.Instance.MatchStartCallback -= ShowTutorial;
+            StartCoroutine(ShowAfterMatchStart());
+        }
+
+        /// <summary>
+        /// A frame later, so the tutorial's freeze comes after every player has handled the match
+        /// start (which turns their mana on).
+        /// </summary>
+        private IEnumerator ShowAfterMatchStart()
+        {
+            yield return null;
             tutorialPanel.Show(TutorialLevel.DRAG_TUTORIAL);
         }
 
+        /// <summary>
+        /// The tutorial's scripts leave the hand's cards off; once it is over the player casts freely.
+        /// </summary>
         private void OnTutorialSectionOver()
         {
             tutorialPanel.OnTutorialSectionOver -= OnTutorialSectionOver;
             Level = TutorialLevel.DONE;
             tutorialPanel.Hide();
+            GameManager.Instance.HandManager.SetSpellCardsActive(true);
         }
     }
 }
