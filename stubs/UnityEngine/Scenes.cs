@@ -70,5 +70,5 @@ public static class SceneManager
         Engine.Guard(() => sceneLoaded?.Invoke(active, mode));
         if (then != null) Engine.Guard(then);
     }
-    internal static void Reset() { pending.Clear(); active = new Scene { index = -1 }; }
+    internal static void Reset() { pending.Clear(); active = new Scene { index = -1 }; activeSceneChanged = null; sceneLoaded = null; }
 }
