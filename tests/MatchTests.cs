@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using SummonersLeague.Menu;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace SummonersLeague.Tests
+{
+    public class MatchTests : SceneTest
+    {
+        private const string Hand = "MatchCanvas/Hand/HandCard";
+        private const string Speech = "MatchCanvas/TutorialPanel/SpeechBubble";
+
+        private static PlayerNetwork Me => ProfileManager.Instance.playerNet;
+        private static Bot.Opponent Bot => MatchSetup.Instance.botOpponent;
+
+        /// <summary>A returning player's "Play" (the second point) and ready, its bot held still (as a point's "active" false
+        /// holds it) so that only the test's casts act.</summary>
+        private static void StartMatch()
+        {
+            ReturningPlayer("1;2;3;103;4;5;");
+            StartGame();
+            Random.InitState(7);
+            Map.MapData point = Map.mapData[1];
+            point.botSettings.active = false;
+            Map.mapData[1] = point;
+            Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton");
+        }
+
+        private static List<Spell> Units(uint team, int spellID) => UnitManager.GetAllUnits().Where(u => u.clientID == team && u.Data.id == spellID).ToList();
+
+        /// <summary>Drags a hand card onto the unit's middle, as the finger does.</summary>
+        private static void DragOnto(int card, Spell unit)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(unit.transform.position + Vector3.up);
+            Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0}{1} {2} {3}", Hand, card, p.x, p.y));
+        }
+
+        [Fact]
+        public void Match_ReadyStartsItAndADraggedCardCastsWithinItsZonesOnlyWithEnoughMana()
+        {
+            StartMatch();
+            Assert.True(GameManager.Instance.matchStarted);
+            Assert.Equal(2, UnitManager.GetAllSummoners().Count);
+            var spawned = new List<Vector3>();
+            UnitManager.NewUnit record = unit => { if (unit.clientID == Me.netId.Value) spawned.Add(unit.transform.position); };
+            UnitManager.NewUnitCallback += record;
+            try
+            {
+                float mana = Me.manabar.CurMana;
+                Run("drag " + Hand + "2 540 1500"); // the Brute costs 4
+                Assert.Empty(spawned);
+                Assert.Equal(3, Me.deck.Hand[2]);
+                Assert.True(Me.manabar.CurMana > mana);
+                Run("drag " + Hand + "3 540 1500"); // the Heal onto bare ground
+                Assert.Empty(spawned);
+                Assert.Equal(103, Me.deck.Hand[3]);
+                Assert.True(Me.manabar.CurMana > mana);
+
+                mana = Me.manabar.CurMana;
+                float time = Time.time;
+                Run("drag " + Hand + "0 540 1500"); // the Grunt (2) onto the opponent's half
+                Assert.Equal(2, spawned.Count); // a group of two
+                Bounds zones = Object.FindObjectOfType<ZoneManager>().GetBounds(ProfileManager.Instance.xmlParser.Spells[1].CastZones);
+                Assert.All(spawned, p => Assert.True(zones.Contains(p), p + " outside " + zones));
+                Assert.Equal(mana + (Time.time - time) * Mana.Rate - 2, Me.manabar.CurMana, 0.01f);
+                Assert.Equal(new[] { 4, 2, 3, 103 }, Me.deck.Hand);
+            }
+            finally { UnitManager.NewUnitCallback -= record; }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Fight_ARangedMinionWalksShootsIsHealedAndDies()
+        {
+            StartMatch();
+            Spell enemy = UnitManager.GetSummoner(Bot.PlayerNetwork.netId.Value);
+            Run("drag " + Hand + "1 540 700"); // the Rock Thrower
+            Spell thrower = Assert.Single(Units(Me.netId.Value, 2));
+            float start = thrower.transform.position.x;
+
+            Assert.True(WaitFor(() => thrower.Health.CurHealth < thrower.Health.MaxHealth && enemy.Health.CurHealth < enemy.Health.MaxHealth, 20));
+            Assert.True(thrower.transform.position.x < start - 5);
+            Assert.Same(enemy, thrower.Target);
+
+            DragOnto(3, thrower); // Heal
+            Assert.True(WaitFor(() => thrower.Health.CurHealth == thrower.Health.MaxHealth, 3));
+
+            Assert.True(WaitFor(() => thrower.Health.IsDead(), 30));
+            Assert.DoesNotContain(thrower, UnitManager.GetAllUnits());
+            Assert.False(enemy.Health.IsDead());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void MatchEnd_WinningTheTutorialSavesRewardsOpensTheRewardBoxAndUnlocksTheNextPoint()
+        {
+            PlayerPrefs.SetInt("SUMMONER_FINISHED", 1);
+            StartGame();
+            Random.InitState(7);
+            Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton", "wait 3");
+            for (int i = 0; i < 8 && !Text(Speech).StartsWith("Drag the Grunt card"); i++) Run("click MatchCanvas/TutorialPanel", "wait 2");
+            Assert.StartsWith("Drag the Grunt card", Text(Speech));
+            // Once its pointing hand shows, the tutorial waits for the drag.
+            Assert.True(WaitFor(() => Shown("MatchCanvas/TutorialPanel/Hand"), 10));
+            Run("drag " + Hand + "0 540 700");
+            Assert.True(WaitFor(() => Text(Speech).StartsWith("Rock Throwers") && Shown("MatchCanvas/TutorialPanel/Hand"), 30));
+            Run("drag " + Hand + "1 540 700");
+
+            Assert.True(WaitFor(() => Shown("MatchCanvas/Result"), 30));
+            Assert.Equal("Victory", Text("MatchCanvas/Result/ResultText"));
+            Run("click MatchCanvas/Result/ContinueButton");
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+            Assert.Equal("4, 5", PlayerPrefs.GetString("UnlockedSpells"));
+            Assert.Equal(1, PlayerPrefs.GetInt("LastMapUnlocked"));
+            Assert.True(Shown("MenuCanvas/Overlay/RewardBox(Clone)"));
+
+            Run("click MenuCanvas/Overlay/RewardBox(Clone)/NextButton", "click MenuCanvas/Overlay/RewardBox(Clone)/NextButton", "drag " + Panels + "MainScreen 1000 960");
+            Assert.False(Shown("MenuCanvas/Overlay"));
+            Assert.Equal(MapPoint.State.Current, GameObject.Find(Points + "1").GetComponent<MapPoint>().CurrentState);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Unroot_TheBotsRootedTimberhulkChangesTheBotsManaRateNotThePlayers()
+        {
+            StartMatch();
+            Mana botMana = Bot.GetComponent<Mana>();
+            float rate = botMana.ManaRate;
+
+            Assert.True(Bot.CastSpell(7, new Vector3(-6, 0, 0)));
+            Run("wait 1");
+
+            Assert.Single(Units(Bot.PlayerNetwork.netId.Value, 7));
+            Assert.Equal(rate * 1.2f, botMana.ManaRate, 0.001f);
+            Assert.Equal(1f, Me.manabar.ManaRate);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TutorialBot_PicksTheLastCardOfItsHand()
+        {
+            PlayerPrefs.SetInt("SUMMONER_FINISHED", 1);
+            StartGame();
+            Random.InitState(7);
+            Map.MapData point = Map.mapData[0];
+            point.botSettings.Deck = new List<int> { 999, 2 }; // only the last card is a spell
+            Map.mapData[0] = point;
+            Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton");
+
+            Bot.enabled = true; // as the tutorial's last step does
+            Assert.True(WaitFor(() => Units(Bot.PlayerNetwork.netId.Value, 2).Count == 1, 5));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void RangedAttack_WithoutProjectileStillDamages()
+        {
+            StartMatch();
+            var spells = ProfileManager.Instance.xmlParser.Spells;
+            SpellData thrower = spells[2];
+            thrower.projectile = Projectiles.Type.None;
+            spells[2] = thrower;
+            Spell enemy = UnitManager.GetSummoner(Bot.PlayerNetwork.netId.Value);
+
+            Run("drag " + Hand + "1 540 700"); // the Rock Thrower
+
+            Assert.True(WaitFor(() => enemy.Health.CurHealth < enemy.Health.MaxHealth, 20));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
