@@ -9,15 +9,15 @@ namespace SummonersLeague.Tests
 {
     public class MatchTests : SceneTest
     {
-        private const string Hand = "MatchCanvas/Hand/HandCard";
+        internal const string Hand = "MatchCanvas/Hand/HandCard";
         private const string Speech = "MatchCanvas/TutorialPanel/SpeechBubble";
 
-        private static PlayerNetwork Me => ProfileManager.Instance.playerNet;
-        private static Bot.Opponent Bot => MatchSetup.Instance.botOpponent;
+        internal static PlayerNetwork Me => ProfileManager.Instance.playerNet;
+        internal static Bot.Opponent Bot => MatchSetup.Instance.botOpponent;
 
         /// <summary>A returning player's "Play" (the second point) and ready, its bot held still (as a point's "active" false
         /// holds it) so that only the test's casts act.</summary>
-        private static void StartMatch()
+        internal static void StartMatch()
         {
             ReturningPlayer("1;2;3;103;4;5;");
             StartGame();
@@ -28,10 +28,10 @@ namespace SummonersLeague.Tests
             Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton");
         }
 
-        private static List<Spell> Units(uint team, int spellID) => UnitManager.GetAllUnits().Where(u => u.clientID == team && u.Data.id == spellID).ToList();
+        internal static List<Spell> Units(uint team, int spellID) => UnitManager.GetAllUnits().Where(u => u.clientID == team && u.Data.id == spellID).ToList();
 
         /// <summary>Drags a hand card onto the unit's middle, as the finger does.</summary>
-        private static void DragOnto(int card, Spell unit)
+        internal static void DragOnto(int card, Spell unit)
         {
             Vector3 p = Camera.main.WorldToScreenPoint(unit.transform.position + Vector3.up);
             Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0}{1} {2} {3}", Hand, card, p.x, p.y));
