@@ -43,6 +43,7 @@ namespace SummonersLeague.Tests
             StartMatch();
             Assert.True(GameManager.Instance.matchStarted);
             Assert.Equal(2, UnitManager.GetAllSummoners().Count);
+            Assert.Equal(new[] { 1, 2, 3, 103 }, Me.deck.Hand); // the saved deck's head
             var spawned = new List<Vector3>();
             UnitManager.NewUnit record = unit => { if (unit.clientID == Me.netId.Value) spawned.Add(unit.transform.position); };
             UnitManager.NewUnitCallback += record;
@@ -68,6 +69,8 @@ namespace SummonersLeague.Tests
                 Assert.Equal(new[] { 4, 2, 3, 103 }, Me.deck.Hand);
             }
             finally { UnitManager.NewUnitCallback -= record; }
+            Run("wait 1");
+            Assert.InRange(int.Parse(Text("MatchCanvas/FPS").Substring("FPS: ".Length)), 59, 61); // 60 frames a second
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -99,7 +102,7 @@ namespace SummonersLeague.Tests
             PlayerPrefs.SetInt("SUMMONER_FINISHED", 1);
             StartGame();
             Random.InitState(7);
-            Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton", "wait 3");
+            Run("drag " + Panels + "MainScreen 1000 960", "click " + Points + "0", "click " + Panels + "Map/StartButton", "click MatchCanvas/ReadyButton", "wait 3");
             for (int i = 0; i < 8 && !Text(Speech).StartsWith("Drag the Grunt card"); i++) Run("click MatchCanvas/TutorialPanel", "wait 2");
             Assert.StartsWith("Drag the Grunt card", Text(Speech));
             // Once its pointing hand shows, the tutorial waits for the drag.
@@ -119,6 +122,61 @@ namespace SummonersLeague.Tests
             Run("click MenuCanvas/Overlay/RewardBox(Clone)/NextButton", "click MenuCanvas/Overlay/RewardBox(Clone)/NextButton", "drag " + Panels + "MainScreen 1000 960");
             Assert.False(Shown("MenuCanvas/Overlay"));
             Assert.Equal(MapPoint.State.Current, GameObject.Find(Points + "1").GetComponent<MapPoint>().CurrentState);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void MatchEnd_TheCameraZoomsInForTheMatchAndOutWhenTimeUpEndsItInADraw()
+        {
+            StartMatch();
+            Transform camera = Camera.main.transform;
+            Vector3 near = GameObject.Find("Client Perspective/Near").transform.position;
+            Vector3 far = GameObject.Find("Client Perspective/Far").transform.position;
+            Assert.True(WaitFor(() => Vector3.Distance(camera.position, near) < 0.01f && !Shown("MatchCanvas/ReadyButton"), 10));
+
+            Assert.True(WaitFor(() => Shown("MatchCanvas/Result"), ProfileManager.GAME_TIME * 60 + 1));
+            Assert.Equal("Draw", Text("MatchCanvas/Result/ResultText"));
+            Assert.True(WaitFor(() => Vector3.Distance(camera.position, far) < 0.01f, 10));
+            Run("click MatchCanvas/Result/ContinueButton");
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, PlayerPrefs.GetInt("LastMapUnlocked"));
+            Assert.False(Shown("MenuCanvas/Overlay"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void MatchEnd_TheBackButtonForfeitsTheMatch()
+        {
+            StartMatch();
+            bool? won = null;
+            GameManager.Instance.MatchResultCallback += result => won = result;
+
+            Run("click MatchCanvas/BackButton");
+
+            Assert.False(won);
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, PlayerPrefs.GetInt("LastMapUnlocked"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Bot_CastsMinionsOnItsSideOnceTheMatchStarts()
+        {
+            ReturningPlayer("1;2;3;103;4;5;");
+            StartGame();
+            Random.InitState(7);
+            var spawned = new List<Vector3>();
+            UnitManager.NewUnit record = unit => { if (unit.clientID == Bot.PlayerNetwork.netId.Value && unit.Data.isMinion) spawned.Add(unit.transform.position); };
+            UnitManager.NewUnitCallback += record;
+            try
+            {
+                Run("click " + Panels + "MainScreen/Buttons/PlayButton", "wait 2");
+                Assert.Empty(spawned);
+                Run("click MatchCanvas/ReadyButton");
+                Assert.True(WaitFor(() => spawned.Count > 0, 5));
+            }
+            finally { UnitManager.NewUnitCallback -= record; }
+            Assert.All(spawned, p => Assert.True(p.x < 0, p + " on the player's half"));
             Assert.Empty(Engine.Exceptions);
         }
 

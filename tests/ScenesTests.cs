@@ -105,9 +105,26 @@ namespace SummonersLeague.Tests
             Run("drag " + Panels + "MainScreen 100 960", "click " + Panels + "SpellSelect/Cards/MenuSpellCard Brute");
             Assert.Equal(new[] { 3 }, ProfileManager.Instance.player.deck);
             Assert.Equal("3;", PlayerPrefs.GetString("deck"));
+            const string Info = "MenuCanvas/Overlay/SpellCardInfo(Clone)/";
+            Run("click " + Panels + "SpellSelect/Cards/MenuSpellCard Brute/InfoBelow");
+            SpellData brute = ProfileManager.Instance.xmlParser.Spells[3];
+            Assert.Equal(new[] { brute.name, brute.hp.ToString(), brute.dmg.ToString(), XMLParser.SpellCopy[3] },
+                new[] { "Name", "HealthIcon/Text", "AttackIcon/Text", "Description" }.Select(child => Text(Info + child)));
+            Assert.Contains("<b>Cost: </b>" + brute.cost, Text(Info + "Info"));
+            Assert.Contains("<b>Taunter</b>", Text(Info + "Info"));
+            Run("click " + Info + "CloseButton");
+            Assert.False(Shown("MenuCanvas/Overlay"));
             Run("click " + Panels + "SpellSelect/Cards/MenuSpellCard Brute");
             Assert.Empty(ProfileManager.Instance.player.deck);
             Assert.Equal("", PlayerPrefs.GetString("deck"));
+
+            const string Settings = "MenuCanvas/Overlay/Settings(Clone)/";
+            Run("drag " + Panels + "SpellSelect 1000 960", "click " + Panels + "MainScreen/Buttons/SettingsButton", "select " + Settings + "Resolution 1");
+            Assert.Equal(new[] { 450, 800 }, new[] { Screen.width, Screen.height });
+            Engine.Reset();
+            StartGame();
+            Run("click " + Panels + "MainScreen/Buttons/SettingsButton");
+            Assert.Equal(1, GameObject.Find(Settings + "Resolution").GetComponent<Dropdown>().value);
             Assert.Empty(Engine.Exceptions);
         }
 
