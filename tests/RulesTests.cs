@@ -80,6 +80,19 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void Health_HealingRefillsEmptyBoxesFromTheRight()
+        {
+            Health health = NewHealth(4);
+            health.DoDamage(Hit(3, Modifier.IgnoreEvasion));
+            Assert.Equal(new[] { 0, 0, 0, 1 }, health.HealthList);
+
+            health.DoDamage(Hit(-2));
+
+            Assert.Equal(new[] { 0, 1, 1, 1 }, health.HealthList);
+            Assert.Equal(3, health.CurHealth);
+        }
+
+        [Fact]
         public void Health_KillCodeKillsThroughArmorAndFiresDeathOnce()
         {
             Health health = NewHealth(4);
