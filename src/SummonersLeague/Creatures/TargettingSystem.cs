@@ -8,7 +8,8 @@ namespace SummonersLeague.Creatures
     /// Picks a spell's target every interval through GetTargetCallback, among the units that the
     /// data's ValidTargets[ValidTargetID] allows. A taunter set by SetTarget holds while the spell
     /// is Taunted; a target picked by hand (press on one's own unit, release over another) holds
-    /// while the spell keeps the ManualTarget flag and the target stays valid.
+    /// while the spell keeps the ManualTarget flag and the target stays valid. Two taps on one's own
+    /// unit within DoubleTapTime trigger its ability, as the tutorial's double-tap hint shows.
     /// </summary>
     public class TargettingSystem
     {
@@ -22,6 +23,8 @@ namespace SummonersLeague.Creatures
         private Spell taunter;
         private FlagEnumContainer<ValidTarget> taunterMask;
         private bool pressed;
+        private float lastTap = float.MinValue;
+        private const float DoubleTapTime = 0.5f;
 
         public TargettingSystem(Spell spell, float interval)
         {
@@ -86,7 +89,14 @@ namespace SummonersLeague.Creatures
                 return;
 
             Spell target = hit.collider.GetComponentInParent<Spell>();
-            if (Allows(target, Mask))
+            if (target == spell)
+            {
+                bool doubleTap = Time.time - lastTap <= DoubleTapTime;
+                lastTap = doubleTap ? float.MinValue : Time.time;
+                if (doubleTap)
+                    spell.abilityHandler.Trigger();
+            }
+            else if (Allows(target, Mask))
             {
                 spell.effects.SetFlag(Spell.Effects.ManualTarget);
                 spell.Target = target;
