@@ -79,6 +79,8 @@ namespace SummonersLeague.Tests
         public void Leadership_TheCaptainRaisesTheDamageOfFriendlyMinionsWithinItsRange()
         {
             StartMatch();
+            Mana botMana = MatchTests.Bot.GetComponent<Mana>();
+            botMana.CurMana = Mana.Max; // the bot pays for each cast
             Assert.True(MatchTests.Bot.CastSpell(1, new Vector3(-5, 0, 0)));
             Assert.True(MatchTests.Bot.CastSpell(2, new Vector3(-5, 0, 6))); // out of the Captain's range
             Run("wait 0.1");
@@ -88,6 +90,7 @@ namespace SummonersLeague.Tests
 
             Assert.All(Units(BotTeam, 1), g => Assert.Equal(2, g.Data.dmg));
 
+            botMana.CurMana = Mana.Max;
             Assert.True(MatchTests.Bot.CastSpell(2, new Vector3(-6.5f, 0, -1))); // a newcomer beside it
             Run("wait 0.1");
             Spell near = Units(BotTeam, 2).Single(u => u != far);

@@ -165,18 +165,23 @@ namespace SummonersLeague.Tests
             ReturningPlayer("1;2;3;103;4;5;");
             StartGame();
             Random.InitState(7);
-            var spawned = new List<Vector3>();
-            UnitManager.NewUnit record = unit => { if (unit.clientID == Bot.PlayerNetwork.netId.Value && unit.Data.isMinion) spawned.Add(unit.transform.position); };
+            var spawned = new List<(Vector3 at, SpellData data)>();
+            UnitManager.NewUnit record = unit => { if (unit.clientID == Bot.PlayerNetwork.netId.Value && unit.Data.isMinion) spawned.Add((unit.transform.position, unit.Data)); };
             UnitManager.NewUnitCallback += record;
+            float start;
             try
             {
                 Run("click " + Panels + "MainScreen/Buttons/PlayButton", "wait 2");
                 Assert.Empty(spawned);
+                start = Time.time;
                 Run("click MatchCanvas/ReadyButton");
                 Assert.True(WaitFor(() => spawned.Count > 0, 5));
+                Run("wait 8");
             }
             finally { UnitManager.NewUnitCallback -= record; }
-            Assert.All(spawned, p => Assert.True(p.x < 0, p + " on the player's half"));
+            Assert.All(spawned, s => Assert.True(s.at.x < 0, s.at + " on the player's half"));
+            Mana mana = Bot.GetComponent<Mana>(); // the bot pays from what it has: start mana and what came in since
+            Assert.InRange(spawned.Sum(s => s.data.cost / (float)s.data.group), 1, mana.StartMana + (Time.time - start) * Mana.Rate * mana.ManaRate);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -186,6 +191,7 @@ namespace SummonersLeague.Tests
             StartMatch();
             Mana botMana = Bot.GetComponent<Mana>();
             float rate = botMana.ManaRate;
+            botMana.CurMana = Mana.Max; // the Timberhulk costs 5
 
             Assert.True(Bot.CastSpell(7, new Vector3(-6, 0, 0)));
             Run("wait 1");

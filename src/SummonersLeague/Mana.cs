@@ -50,11 +50,6 @@ namespace SummonersLeague
             CurMana = StartMana;
         }
 
-        public void FillManaBar()
-        {
-            CurMana = Max;
-        }
-
         private static int Cost(int id)
         {
             return ProfileManager.Instance.xmlParser.Spells[id].cost;

@@ -189,8 +189,6 @@ namespace SummonersLeague.Bot
         /// <returns></returns>
         public bool CastSpell(int spellID, Vector3 position, Unit target = null)
         {
-            // The mana bar is filled before every bot cast.
-            this.playerNet.manabar.FillManaBar();
             if (!ProfileManager.Instance.xmlParser.Spells.ContainsKey(spellID))
                 return false;
 
