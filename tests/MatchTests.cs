@@ -103,6 +103,11 @@ namespace SummonersLeague.Tests
             StartGame();
             Random.InitState(7);
             Run("drag " + Panels + "MainScreen 1000 960", "click " + Points + "0", "click " + Panels + "Map/StartButton", "click MatchCanvas/ReadyButton", "wait 3");
+            Assert.StartsWith("Welcome", Text(Speech));
+            float mana = Me.manabar.CurMana;
+            Run("drag " + Hand + "0 540 700"); // the hand is off until the tutorial's cast step
+            Assert.Empty(Units(Me.netId.Value, 1));
+            Assert.Equal(mana, Me.manabar.CurMana);
             for (int i = 0; i < 8 && !Text(Speech).StartsWith("Drag the Grunt card"); i++) Run("click MatchCanvas/TutorialPanel", "wait 2");
             Assert.StartsWith("Drag the Grunt card", Text(Speech));
             // Once its pointing hand shows, the tutorial waits for the drag.

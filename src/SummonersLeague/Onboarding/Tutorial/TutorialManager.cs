@@ -52,11 +52,12 @@ namespace SummonersLeague.Onboarding.Tutorial
 
         /// <summary>
         /// A frame later, so the tutorial's freeze comes after every player has handled the match
-        /// start (which turns their mana on).
+        /// start (which turns their mana on). The hand's cards stay off until a cast step or the end.
         /// </summary>
         private IEnumerator ShowAfterMatchStart()
         {
             yield return null;
+            GameManager.Instance.HandManager.SetSpellCardsActive(false);
             tutorialPanel.Show(TutorialLevel.DRAG_TUTORIAL);
         }
 
