@@ -25,6 +25,7 @@ namespace Host
             // The campaign map: one point per map point of the data, the tutorial first.
             var mapPanel = Panel(panels, "Map", MenuPanel.Type.Map, typeof(Map));
             var scroll = UI(mapPanel, "MapScroll", 0, 0, 1000, 1200, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            scroll.horizontal = false;
             scroll.content = (RectTransform)UI(scroll, "Content", 0, 0, 1000, 2000).transform;
             var points = UI(scroll.content, "Points", 0, 0, 1000, 2000);
             for (int i = 0, n = SummonersLeague.Menu.Map.mapData.Count; i < n; i++)
@@ -129,6 +130,9 @@ namespace Host
             var floors = arenas.Select(a => Rend<MeshRenderer>(Child(a, "Floor", Vector3.zero))).ToArray();
             Set(gm.GetComponent<GameManager>().ArenaHelper, "arenas", arenas);
 
+            // The arrow rides on the cast indicator, shown and hidden with it; made before the zones so that its Start
+            // (which waits for the match start) runs before ZoneManager's Start hides the indicator.
+            var arrow = Root("TargetArrow", typeof(TargetArrow));
             // Zones of the field, the local player's side east (+x); their colliders give bounds only, out of raycasts.
             var zones = Root("ZoneManager", typeof(ZoneManager));
             var zoneManager = zones.GetComponent<ZoneManager>();
@@ -153,7 +157,7 @@ namespace Host
             var indicator = Child(zones, "CastIndicator", Vector3.zero, typeof(HoverIndicator));
             Rend<MeshRenderer>(indicator);
             Fields(zoneManager, "castIndicator", indicator.transform, "Middle_Divider", divider.GetComponent<CapsuleCollider>());
-            var arrow = Root("TargetArrow", typeof(TargetArrow));
+            arrow.transform.SetParent(indicator.transform, false);
             Fields(arrow.GetComponent<TargetArrow>(), "target", indicator.GetComponent<HoverIndicator>(), "arrow", Rend<MeshRenderer>(Child(arrow, "Arrow", Vector3.zero)).gameObject, "speed", 4f);
 
             var canvas = Canvas("MatchCanvas", typeof(MatchUIManager), typeof(EnableOnAwake));
@@ -189,7 +193,6 @@ namespace Host
             controls.dragIndicator = Img(controls, "DragIndicator", 0, 0).gameObject;
             controls.cameraText.gameObject.SetActive(false);
             controls.dragIndicator.SetActive(false);
-            controls.enabled = false;
 
             // The tutorial's speech bubble over the match; a tap on it goes on.
             var tutorial = UI(canvas, "TutorialPanel", 0, 0, 1080, 1920, typeof(Image), typeof(Button), typeof(TutorialPanel));

@@ -224,6 +224,60 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void TargetArrow_FollowsFromTheSummonerToTheCastIndicatorWhileACardIsDragged()
+        {
+            StartMatch();
+            GameObject card = GameObject.Find(Hand + "0");
+            var e = new UnityEngine.EventSystems.PointerEventData(null) { position = Input.mousePosition = new Vector2(540, 700) };
+            UnityEngine.EventSystems.ExecuteEvents.Execute(card, e, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(card, e, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+            Host.Commands.Step(5);
+            TargetArrow arrow = Object.FindObjectOfType<TargetArrow>();
+            Vector3 first = arrow.transform.position;
+            Host.Commands.Step(5);
+
+            float summonerX = UnitManager.GetSummoner(Me.netId.Value).transform.position.x, indicatorX = arrow.transform.parent.position.x;
+            Assert.NotEqual(first, arrow.transform.position);
+            Assert.InRange(arrow.transform.position.x, indicatorX, summonerX);
+            Assert.True(Shown("ZoneManager/CastIndicator/TargetArrow/Arrow"));
+            UnityEngine.EventSystems.ExecuteEvents.Execute(card, e, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+            Assert.False(arrow.gameObject.activeInHierarchy);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void CameraControls_AVerticalDragTurnsTheCameraAndShowsItsAngle()
+        {
+            StartMatch();
+            Transform near = GameObject.Find("Client Perspective/Near").transform;
+            Assert.True(WaitFor(() => Vector3.Distance(Camera.main.transform.position, near.position) < 0.01f, 10));
+            Vector3 enemy = UnitManager.GetSummoner(Bot.PlayerNetwork.netId.Value).transform.position, before = Camera.main.WorldToScreenPoint(enemy);
+
+            Run("drag MatchCanvas/CameraControls 540 1300");
+
+            Assert.True(Camera.main.WorldToScreenPoint(enemy).y > before.y + 100);
+            Assert.Contains("Angle: ", Text("MatchCanvas/CameraControls/CameraText"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Resolution_AMatchStartedAfterPickingASmallerScreenFitsItAndItsCardsCast()
+        {
+            ReturningPlayer("1;2;3;103;4;5;");
+            StartGame();
+            const string Settings = "MenuCanvas/Overlay/Settings(Clone)/";
+            Run("click " + Panels + "MainScreen/Buttons/SettingsButton", "select " + Settings + "Resolution 2", "click " + Settings + "CloseButton",
+                "click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton");
+
+            var shown = System.Text.RegularExpressions.Regex.Matches(Run("show"), @"^[* ] MatchCanvas\S* \((-?\d+),(-?\d+)\)", System.Text.RegularExpressions.RegexOptions.Multiline);
+            Assert.NotEmpty(shown);
+            Assert.All(shown, m => Assert.True(int.Parse(m.Groups[1].Value) is >= 0 and <= 396 && int.Parse(m.Groups[2].Value) is >= 0 and <= 704, m.Value));
+            Run("drag " + Hand + "0 198 250"); // the Grunt onto the player's half
+            Assert.Equal(2, Units(Me.netId.Value, 1).Count);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void RangedAttack_WithoutProjectileStillDamages()
         {
             StartMatch();

@@ -93,6 +93,9 @@ namespace SummonersLeague.Tests
             var states = Enumerable.Range(0, Map.mapData.Count).Select(i => GameObject.Find(Points + i).GetComponent<MapPoint>().CurrentState);
             Assert.Equal(new[] { MapPoint.State.Current }.Concat(Enumerable.Repeat(MapPoint.State.Locked, Map.mapData.Count - 1)), states);
 
+            Vector3 first = GameObject.Find(Points + "0").transform.position;
+            Run("drag " + Panels + "Map 1000 960", "drag " + Panels + "Map 1000 960");
+            Assert.Equal(first, GameObject.Find(Points + "0").transform.position); // the map scrolls up and down only
             Run("click " + Points + "0", "click " + Points + "1");
             Assert.True(Shown(Panels + "Map/StartButton"));
             Assert.Equal(Map.mapData[0].title, Text(Panels + "Map/Title"));
