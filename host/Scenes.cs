@@ -191,7 +191,6 @@ namespace Host
             var controls = UI(canvas, "CameraControls", 0, 0, 1080, 1920, typeof(CameraController)).GetComponent<CameraController>();
             controls.cameraText = Label(controls, "CameraText", 0, 500);
             controls.dragIndicator = Img(controls, "DragIndicator", 0, 0).gameObject;
-            controls.cameraText.gameObject.SetActive(false);
             controls.dragIndicator.SetActive(false);
 
             // The tutorial's speech bubble over the match; a tap on it goes on.
