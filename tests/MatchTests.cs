@@ -246,6 +246,18 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void DestroyGameObject_DestroysOnlyTheSendersOwnUnits()
+        {
+            StartMatch();
+            Spell enemy = UnitManager.GetSummoner(Bot.PlayerNetwork.netId.Value), own = UnitManager.GetSummoner(Me.netId.Value);
+            Me.DestroyGameObject(enemy.gameObject);
+            Me.DestroyGameObject(own.gameObject);
+            Run("wait 0.1");
+            Assert.False(enemy == null);
+            Assert.True(own == null);
+        }
+
+        [Fact]
         public void CameraControls_AVerticalDragTurnsTheCameraAndShowsItsAngle()
         {
             StartMatch();

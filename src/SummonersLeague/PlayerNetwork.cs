@@ -28,6 +28,7 @@ namespace SummonersLeague {
         float blastSpeed = 3f;
 
         Coroutine shakeRoutine;
+        Vector3 shakeOrigin;
 
         void Start () {
             GetHandleToComponent (ref gm, "GameManager");
@@ -263,7 +264,11 @@ namespace SummonersLeague {
 
         [Command]
         public void CmdDestroyGameObject (GameObject go) {
-            NetworkServer.Destroy (go);
+            // Only a unit of the sending player's own team is destroyed.
+            Spell spell = null;
+            if (General.GetComponent (ref spell, go) && spell.clientID == netId.Value) {
+                NetworkServer.Destroy (go);
+            }
         }
 
         public void TriggerSpell (GameObject go) {
@@ -494,6 +499,9 @@ namespace SummonersLeague {
             if (shakeRoutine != null) {
                 StopCoroutine (shakeRoutine);
                 shakeRoutine = null;
+                Camera.main.transform.position = shakeOrigin; // undoes the stopped shake's displacement
+            } else {
+                shakeOrigin = Camera.main.transform.position;
             }
             shakeRoutine = StartCoroutine (ShakeCameraRoutine (time, max_magnitude, min_magnitude, max_intensity, min_intensity));
         }
@@ -520,6 +528,7 @@ namespace SummonersLeague {
                 }
             }
             Camera.main.transform.position = originalPos;
+            shakeRoutine = null;
         }
         #endregion
         #region SOUND STUFF
