@@ -17,7 +17,7 @@ namespace SummonersLeague.Tests
 
         /// <summary>A returning player's "Play" (the second point) and ready, its bot held still (as a point's "active" false
         /// holds it) so that only the test's casts act.</summary>
-        internal static void StartMatch()
+        internal static void StartMatch(System.Action beforeReady = null)
         {
             ReturningPlayer("1;2;3;103;4;5;");
             StartGame();
@@ -25,7 +25,9 @@ namespace SummonersLeague.Tests
             Map.MapData point = Map.mapData[1];
             point.botSettings.active = false;
             Map.mapData[1] = point;
-            Run("click " + Panels + "MainScreen/Buttons/PlayButton", "click MatchCanvas/ReadyButton");
+            Run("click " + Panels + "MainScreen/Buttons/PlayButton");
+            beforeReady?.Invoke();
+            Run("click MatchCanvas/ReadyButton");
         }
 
         internal static List<Spell> Units(uint team, int spellID) => UnitManager.GetAllUnits().Where(u => u.clientID == team && u.Data.id == spellID).ToList();
@@ -242,6 +244,17 @@ namespace SummonersLeague.Tests
             Assert.True(Shown("ZoneManager/CastIndicator/TargetArrow/Arrow"));
             UnityEngine.EventSystems.ExecuteEvents.Execute(card, e, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
             Assert.False(arrow.gameObject.activeInHierarchy);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TargetArrow_AlreadyShownWhenTheMatchStartsFollows()
+        {
+            StartMatch(() => GameObject.Find("ZoneManager").transform.Find("CastIndicator").gameObject.SetActive(true));
+            Transform arrow = GameObject.Find("ZoneManager/CastIndicator/TargetArrow").transform;
+            Vector3 first = arrow.position;
+            Host.Commands.Step(5);
+            Assert.NotEqual(first, arrow.position);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -27,6 +27,9 @@ namespace SummonersLeague {
 
           interpolateRoutine = new CoroutineWrapper(this);
           initialized = true;
+          // Already enabled at match start, it starts as enabling would.
+          if (isActiveAndEnabled)
+            OnEnable();
         };
       });
     }
