@@ -259,6 +259,23 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void CameraMover_AnOrthographicCameraFadesTheFloorOutAndHidesTheListedMovingNear()
+        {
+            StartMatch(() =>
+            {
+                Camera.main.orthographic = true;
+                Camera.main.GetComponent<CameraMover>().nearSize = 4;
+                Camera.main.GetComponent<CameraMover>().farSize = 8;
+            });
+            Material floor = GameObject.Find("ClassicArena/Floor").GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.True(WaitFor(() => Camera.main.orthographicSize == 4, 5));
+            Run("wait 0.1");
+            Assert.Equal(0f, floor.GetColor("_TintColor").a);
+            Assert.False(Shown("MatchCanvas/ReadyButton"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void DestroyGameObject_DestroysOnlyTheSendersOwnUnits()
         {
             StartMatch();

@@ -93,7 +93,7 @@ namespace SummonersLeague
             }
             // Listed objects are hidden only after the move to near finishes; the match-end
             // callback shows them again before moving far.
-            if (endPosition == near.position)
+            if (myCamera.orthographic ? endSize == nearSize : endPosition == near.position)
             {
                 DisableAllListed();
             }
@@ -103,15 +103,17 @@ namespace SummonersLeague
         {
             if (IsAtFar)
             {
-                // Toggle snaps straight to the end pose and does not wait for the coroutine.
+                // Toggle snaps straight to the end pose and stops the move it started, which would undo the snap.
                 MoveToNear();
                 MoveCamera(1.0f);
+                moveCameraWrapper.Stop();
                 IsAtFar = false;
             }
             else
             {
                 MoveToFar();
                 MoveCamera(1.0f);
+                moveCameraWrapper.Stop();
                 IsAtFar = true;
             }
         }
@@ -230,7 +232,7 @@ namespace SummonersLeague
                 // Works on sharedMaterial, so every object using the material fades. Moving near
                 // fades alpha toward 0; moving far fades it back in. The index follows
                 // renderersToFade and assumes originalColors was filled in the same order.
-                renderersToFade[i].sharedMaterial.SetColor(Hashes._TintColor, endPosition == near.position ? Color.Lerp(originalColors[i], endColor, t) : Color.Lerp(endColor, originalColors[i], t));
+                renderersToFade[i].sharedMaterial.SetColor(Hashes._TintColor, (myCamera.orthographic ? endSize == nearSize : endPosition == near.position) ? Color.Lerp(originalColors[i], endColor, t) : Color.Lerp(endColor, originalColors[i], t));
             }
         }
 
