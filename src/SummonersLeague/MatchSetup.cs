@@ -177,7 +177,7 @@ namespace SummonersLeague
             {
                 if (summoner.clientID != ProfileManager.Instance.playerNet.netId.Value)
                 {
-                    if (botOpponentSettings.health > 0)
+                    if (isSettingsSet && botOpponentSettings.health > 0)
                         summoner.Health.MaxHealth = botOpponentSettings.health;
                     SummonerDesigner opponent = null;
                     if (General.GetComponent<SummonerDesigner, Spell>(ref opponent, summoner))
@@ -363,8 +363,9 @@ namespace SummonersLeague
 
                 NetworkHUD.Instance.StartLocalGame();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.LogException(e);
             }
         }
 
@@ -383,8 +384,9 @@ namespace SummonersLeague
 
                 NetworkHUD.Instance.OnJoinButtonClick();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.LogException(e);
             }
         }
 

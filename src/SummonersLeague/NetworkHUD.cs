@@ -149,6 +149,7 @@ namespace SummonersLeague
             // With the flag cleared, later subscribers are queued for the next instance instead of
             // being called with this destroyed one.
             networkHUDCreated = false;
+            SceneManager.activeSceneChanged -= OnSceneLoaded;
         }
 
         #endregion
@@ -281,7 +282,7 @@ namespace SummonersLeague
             this.netManager.matchName = match.name;
             // The manager's match name and size are copied from the chosen match before the join
             // request.
-            this.netManager.matchSize = (uint)match.currentSize;
+            this.netManager.matchSize = (uint)match.maxSize;
 
             // connect to an existing server AKA a match
             this.netManager.matchMaker.JoinMatch(match.networkId, string.Empty,
