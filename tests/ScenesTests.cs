@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Host;
 using SummonersLeague.Menu;
+using SummonersLeague.Menu.Onboarding;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
@@ -65,13 +66,14 @@ namespace SummonersLeague.Tests
             Assert.True(Shown(Onboarding + "Panels/WizardDesign"));
             Assert.False(Shown("MenuCanvas/Menu"));
 
-            Run("click " + Onboarding + "Panels/WizardDesign/Grid/Selection(Clone)[1]", "click " + Onboarding + "NextButton", "wait 1",
+            string output = Run("click " + Onboarding + "Panels/WizardDesign/Grid/Selection(Clone)[1]", "click " + Onboarding + "NextButton", "wait 1",
                 "click " + Onboarding + "Panels/WizardColors/Grid/Selection(Clone)[2]", "click " + Onboarding + "NextButton", "wait 1",
                 "click " + Onboarding + "Panels/WizardEquipment/Grid/Selection(Clone)[1]", "click " + Onboarding + "NextButton", "wait 1",
                 "type " + Onboarding + "Panels/WizardName/InputField Merlin", "click " + Onboarding + "NextButton");
 
             Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { "SUMMONER_DESIGN", "SUMMONER_COLOR", "SUMMONER_EQUIPMENT", "SUMMONER_FINISHED" }.Select(key => PlayerPrefs.GetInt(key, -1)));
             Assert.Equal("Merlin", PlayerPrefs.GetString("SUMMONER_NAME"));
+            Assert.Contains("SUMMONER_DESIGN=Fat,", output); // the design reported is the one saved (2), not a default 0
             Assert.True(Shown(Panels + "MainScreen"));
             Assert.False(Shown("MenuCanvas/Onboarding"));
 
@@ -80,6 +82,21 @@ namespace SummonersLeague.Tests
             Assert.False(Shown("MenuCanvas/Onboarding"));
             Assert.True(Shown(Panels + "MainScreen"));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Onboarding_ASlideCutShortByHidingTheScreenDoesNotStopItsSteps()
+        {
+            StartGame();
+            Run("click " + Onboarding + "NextButton"); // the slide to the colours takes about a second
+            OnboardingManager.Instance.StopOnboaring();
+            OnboardingManager.Instance.StartOnboarding();
+
+            Run("wait 3"); // shown again, it goes back to the first step
+            Assert.False(Shown(Onboarding + "Panels/WizardColors"));
+            Run("click " + Onboarding + "NextButton", "wait 2");
+            Assert.True(Shown(Onboarding + "Panels/WizardColors"));
+            Assert.False(Shown(Onboarding + "Panels/WizardDesign"));
         }
 
         [Fact]

@@ -147,9 +147,8 @@ namespace SummonersLeague.Menu.Onboarding
             switch (key)
             {
                 case "SUMMONER_DESIGN":
-                    // The design is stored with SetInt but read here with GetFloat.
-                    float designValue = PlayerPrefs.HasKey("SUMMONER_DESIGN") ? PlayerPrefs.GetFloat("SUMMONER_DESIGN") : 0;
-                    // The value's sign picks the label: for example, 0.5 gives "Fat", -0.5 gives
+                    int designValue = PlayerPrefs.HasKey("SUMMONER_DESIGN") ? PlayerPrefs.GetInt("SUMMONER_DESIGN") : 0;
+                    // The value's sign picks the label: for example, 3 gives "Fat", -1 gives
                     // "Slim", 0 gives "Regular".
                     if(designValue > 0)
                     {

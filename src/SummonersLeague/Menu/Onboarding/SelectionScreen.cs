@@ -53,12 +53,19 @@ namespace SummonersLeague.Menu.Onboarding
         }
 
         /// <summary>
-        /// Re-enabling jumps to the first step, but only after setup has run.
+        /// Re-enabling jumps to the first step, but only after setup has run. A slide that
+        /// disabling cut short is started again first, since its callback never ran.
         /// </summary>
         private void OnEnable()
         {
             if (initialized)
             {
+                if (_nextComponent.HasValue)
+                {
+                    int cutComponent = _nextComponent.Value;
+                    _nextComponent = null;
+                    CurrentComponentID = cutComponent;
+                }
                 CurrentComponentID = 0;
             }
         }
