@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -83,6 +85,77 @@ namespace SummonersLeague.Tests
             Assert.Equal(new object[] { true, Bot.Type.Classic, ArenaHelper.ArenaType.ClassicArena }, new object[] { two.active, two.botType, points[1].arenaType });
             Map.OpponentData ranger = Assert.Single(opponents);
             Assert.Equal(new object[] { 3, "Ranger", 0, 4 }, new object[] { ranger.id, ranger.name, ranger.picture_id, ranger.texture_id });
+        }
+
+        /// <summary>Runs the action as on a device whose numbers use a decimal comma.</summary>
+        private static void WithDecimalComma(System.Action action)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void MapParser_FractionsReadTheSameWhereTheDecimalSeparatorIsAComma()
+        {
+            var points = new List<Map.MapData>();
+            var opponents = new List<Map.OpponentData>();
+            var texts = new Dictionary<TutorialManager.TutorialLevel, List<string>>();
+            WithDecimalComma(() => MapParser.ParseMapXML(Doc("<map><map_point><startmana>2.5</startmana><manarate>0.5</manarate></map_point></map>"),
+                ref points, ref texts, ref opponents));
+            Assert.Equal(new[] { 2.5f, 0.5f }, new[] { points[0].botSettings.startMana, points[0].botSettings.manaRate });
+        }
+
+        private class Bubble : TutorialUI
+        {
+            public override void Init() { }
+            public override void Show() { }
+            public override void Hide() { }
+            public override IEnumerator HandleScript(string command, string data) { yield break; }
+        }
+
+        /// <summary>A handler on a bubble with the given texts for the drag and menu levels; answers the bubble's text.</summary>
+        private static UnityEngine.UI.Text NewTutorial(out TutorialHandler handler, out Bubble bubble, string[] drag, string[] menu)
+        {
+            TutorialHandler.tutorialTexts = new Dictionary<TutorialManager.TutorialLevel, List<string>> {
+                { TutorialManager.TutorialLevel.DRAG_TUTORIAL, drag.ToList() }, { TutorialManager.TutorialLevel.MENU_TUTORIAL, menu.ToList() } };
+            var go = new GameObject("Bubble");
+            bubble = go.AddComponent<Bubble>();
+            UnityEngine.UI.Text text = go.AddComponent<UnityEngine.UI.Text>();
+            SetField(bubble, "speechBubbleText", text);
+            handler = new TutorialHandler(bubble);
+            return text;
+        }
+
+        [Fact]
+        public void TutorialHandler_ANewLevelStartsAtItsFirstText()
+        {
+            UnityEngine.UI.Text text = NewTutorial(out TutorialHandler handler, out Bubble bubble, new[] { "a" }, new[] { "b", "c" });
+            handler.Show(TutorialManager.TutorialLevel.DRAG_TUTORIAL);
+            Engine.Step(0.1f);
+            bubble.OnClick(); // past the last text: the drag level is over
+
+            handler.Show(TutorialManager.TutorialLevel.MENU_TUTORIAL);
+            Engine.Step(0.1f);
+
+            Assert.Equal("b", text.text);
+        }
+
+        [Fact]
+        public void TutorialHandler_AFractionalWaitLastsAsWrittenWhereTheDecimalSeparatorIsAComma()
+        {
+            UnityEngine.UI.Text text = NewTutorial(out TutorialHandler handler, out Bubble bubble, new[] { "<wait=0.5>x" }, new string[0]);
+            WithDecimalComma(() =>
+            {
+                handler.Show(TutorialManager.TutorialLevel.DRAG_TUTORIAL);
+                for (int i = 0; i < 10; i++) Engine.Step(0.1f);
+            });
+
+            Assert.Equal("x", text.text);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using SummonersLeague.Bot;
@@ -90,10 +91,10 @@ namespace SummonersLeague.Menu
 					case "startmana":
 						// A failed TryParse writes 0 through the out argument, so "startmana" with
 						// bad text yields 0 rather than keeping the previous value.
-						float.TryParse( childNode.InnerText, out data.botSettings.startMana );						
+						float.TryParse( childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out data.botSettings.startMana );						
 						break; 
 					case "manarate":
-						float.TryParse( childNode.InnerText, out data.botSettings.manaRate );						
+						float.TryParse( childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out data.botSettings.manaRate );						
 						break; 
 					case "opponent_health":
 						int.TryParse( childNode.InnerText, out data.botSettings.health );						
@@ -368,37 +369,37 @@ namespace SummonersLeague.Menu
 						int.TryParse(childNode.InnerText, out id);
 						break;
 					case "attack_range":
-						float.TryParse(childNode.InnerText, out weights.attackRange);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.attackRange);
 						break;
 					case "attack_speed":
-						float.TryParse(childNode.InnerText, out weights.attackSpeed);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.attackSpeed);
 						break;
 					case "cost":
-						float.TryParse(childNode.InnerText, out weights.cost);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.cost);
 						break;
 					case "current_health":
-						float.TryParse(childNode.InnerText, out weights.currentHealth);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.currentHealth);
 						break;
 					case "damage":
-						float.TryParse(childNode.InnerText, out weights.damage);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.damage);
 						break;
 					case "defence":
-						float.TryParse(childNode.InnerText, out weights.defence);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.defence);
 						break;
 					case "healer":
-						float.TryParse(childNode.InnerText, out weights.healer);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.healer);
 						break;
 					case "leadership":
-						float.TryParse(childNode.InnerText, out weights.leadership);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.leadership);
 						break;
 					case "taunt":
-						float.TryParse(childNode.InnerText, out weights.taunt);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.taunt);
 						break;
 					case "boost":
-						float.TryParse(childNode.InnerText, out weights.boost);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.boost);
 						break;
 					case "explode":
-						float.TryParse(childNode.InnerText, out weights.explode);
+						float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out weights.explode);
 						break;
 					default:
 						break;

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using SummonersLeague.Utils.Yielders;
 using UnityEngine;
 
@@ -52,8 +53,9 @@ namespace SummonersLeague.Onboarding.Tutorial
 
         public void Show(TutorialManager.TutorialLevel tutorialLevel)
         {
+            // A new level starts at its first text; the same level again resumes at the stored index.
+            if (tutorialLevel != currentTutorialLevel) currentTextIndex = 0;
             currentTutorialLevel = tutorialLevel;
-            // Resumes at the stored index, which starts at 0.
             Show(GetNextText(currentTextIndex));
         }
 
@@ -192,7 +194,7 @@ namespace SummonersLeague.Onboarding.Tutorial
             float pauseTime;
             // Once a skip is pressed, later waits in the same text are ignored; data that is not a
             // number means no wait.
-            if (!skipPressed && float.TryParse(text, out pauseTime))
+            if (!skipPressed && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out pauseTime))
             {
                 arrowYielder = new WaitForSecondsOrImpulse(pauseTime);
                 yield return arrowYielder;

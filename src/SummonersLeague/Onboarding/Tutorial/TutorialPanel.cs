@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using SummonersLeague.Bot;
 using SummonersLeague.Utils;
 using SummonersLeague.Utils.Yielders;
@@ -602,7 +603,7 @@ namespace SummonersLeague.Onboarding.Tutorial
                     if (int.TryParse(spellIDText, out spellID) && int.TryParse(targetIDText, out targetID))
                     {
                         float range;
-                        if (!float.TryParse(rangeText, out range))
+                        if (!float.TryParse(rangeText, NumberStyles.Float, CultureInfo.InvariantCulture, out range))
                         {
                             if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(spellID))
                                 range = ProfileManager.Instance.xmlParser.Spells[spellID].atkrng;
@@ -652,7 +653,7 @@ namespace SummonersLeague.Onboarding.Tutorial
         {
             float pauseTime;
             // Skipped when the player has already clicked to hurry the text.
-            if (!skipPressed && float.TryParse(text, out pauseTime))
+            if (!skipPressed && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out pauseTime))
             {
                 arrowYielder = new WaitForSecondsOrImpulse(pauseTime);
                 yield return arrowYielder;
