@@ -125,11 +125,12 @@ public class MyGridLayout : MonoBehaviour {
                     
 
                     // These are the unconstrained cell height and width, used to compare how far
-                    // each fixed-ratio size overshoots.
+                    // each fixed-ratio size overshoots: size1's width against the cell width and
+                    // size2's height against the cell height.
                     float diff1 = size.y / grid_y;
                     float diff2 = size.x / grid_x;
                     
-                    if (size1.x - diff1 < size2.y - diff2) {
+                    if (size1.x - diff2 < size2.y - diff1) {
                         size = size1;
                     } else {
                         size = size2;

@@ -339,5 +339,64 @@ namespace SummonersLeague.Tests
             Assert.True(card.Locked);
             Assert.False(card.Active);
         }
+
+        private static MenuSpellCard NewMenuSpellCard()
+        {
+            var go = new GameObject("MenuSpellCard");
+            go.SetActive(false);
+            MenuSpellCard card = go.AddComponent<MenuSpellCard>();
+            card.spellCardImage = go.AddComponent<UnityEngine.UI.Image>();
+            foreach (string field in new[] { "infoButton_Below", "infoButton_Above" })
+            {
+                var button = new GameObject(field);
+                button.AddComponent<RectTransform>();
+                SetField(card, field, button.AddComponent<UnityEngine.UI.Button>());
+            }
+            foreach (string field in new[] { "backglow", "border" })
+                SetField(card, field, new GameObject(field).AddComponent<UnityEngine.UI.Image>());
+            go.SetActive(true);
+            return card;
+        }
+
+        [Fact]
+        public void MenuSpellCard_ActivatingReportsNoDeactivation()
+        {
+            MenuSpellCard card = NewMenuSpellCard();
+            var deactivated = new List<int>();
+            card.OnSpellDeactivatedCallback += deactivated.Add;
+
+            card.SetActive(true);
+
+            Assert.Empty(deactivated);
+        }
+
+        [Fact]
+        public void MenuSpellCard_InternalOffsetOfAFullHeightCardCentresIt()
+        {
+            MenuSpellCard card = NewMenuSpellCard();
+            RectTransform rect = card.GetComponent<RectTransform>();
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+
+            card.SetInternalOffset(100, 100);
+
+            Assert.Equal(0.5f, card.spellCardImage.rectTransform.pivot.y);
+        }
+
+        [Fact]
+        public void MyGridLayout_ClosestPicksTheShapeWhoseCellsFitTheContainer()
+        {
+            var go = new GameObject("Grid");
+            go.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 100);
+            for (int i = 0; i < 4; i++) new GameObject("Cell").AddComponent<RectTransform>().SetParent(go.transform);
+            MyGridLayout grid = go.AddComponent<MyGridLayout>();
+            grid.layout = MyGridLayout.Layout.Closest;
+            grid.preserveAspectRatio = true;
+            grid.preferredSizeOfChildren = new Vector2(100, 100);
+
+            Engine.Step(0.02f);
+
+            Assert.Equal(new Vector2(4, 1), grid.grid);
+        }
     }
 }

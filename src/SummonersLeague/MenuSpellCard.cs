@@ -229,7 +229,7 @@ public class MenuSpellCard : MonoBehaviour {
         UpdateSpellCard();
 
         if (active && _onSpellActivatedCallback != null) { _onSpellActivatedCallback.Invoke(id); }
-        else if(_onSpellDeactivatedCallback != null) { _onSpellDeactivatedCallback.Invoke(id); }
+        else if(!active && _onSpellDeactivatedCallback != null) { _onSpellDeactivatedCallback.Invoke(id); }
     }
 
     // Interface used by the Button to activate the spell sprite
@@ -349,10 +349,10 @@ public class MenuSpellCard : MonoBehaviour {
 
         // Worked example: anchors 0.25 to 0.5 give span 4 and scalar 1, so scale = 1/3 and the
         // card is pinned a third of the way up its slot. A card covering the full height gives
-        // span 1 and divides by zero.
+        // span 1, its only slot, and is centred.
         int anchorsSpan = Mathf.RoundToInt(1f / (rect.anchorMax.y - rect.anchorMin.y));
         int anchorScalar = Mathf.RoundToInt(rect.anchorMin.y / (rect.anchorMax.y - rect.anchorMin.y));
-        float scale = (float)(anchorScalar) / (float)(anchorsSpan - 1);
+        float scale = anchorsSpan > 1 ? (float)(anchorScalar) / (float)(anchorsSpan - 1) : 0.5f;
 
         // Set Pivot
         spellCardImage.rectTransform.pivot = new Vector2(spellCardImage.rectTransform.pivot.x, scale);
