@@ -50,6 +50,15 @@ namespace SummonersLeague
                 materials.AddRange(uniqueMaterials.Values);
             }
         }
+
+        private void OnDestroy()
+        {
+            // The copies belong to this object alone, so they go with it.
+            for (int i = 0; i < materials.Count; i++)
+            {
+                Destroy(materials[i]);
+            }
+        }
         #endregion
 
         #region Summoner
