@@ -31,14 +31,15 @@ namespace SummonersLeague.Tests
         public void SpellParser_SpellsOverrideTheDefaultsAndBadTextFollowsEachFieldsRule()
         {
             var spells = new Dictionary<int, SpellData>();
-            SpellParser.ParseXMLDocument(Doc(@"<spells>
+            // read alike where the decimal separator is a comma
+            WithDecimalComma(() => SpellParser.ParseXMLDocument(Doc(@"<spells>
 <default castable='true'><cost>9</cost><size>2</size><target>hostile|creature</target><castzone>friendlyhalf</castzone></default>
 <minions><spell name='Attr' flying='True'><name>Knight</name><id>5</id><cost>cheap</cost><size>big</size><dmg>all</dmg>
   <action group='2' Range='1.5' Speed='3'>MeleeAttack</action><action group='2' Damage='x'>NavMeshMovement</action>
   <ability onspawn='undo' onhit='yes' Range='2.5' Power='x'>Taunt</ability>
   <target>!hostile|minion|friendly|bogus</target><target id='1'>ground</target><castzone>mid</castzone><castzone>!midwest|hostileside</castzone></spell></minions>
 <supports><spell><id>x</id><dmg>-2</dmg></spell><spell name='Copy' castable='no'><id>5</id></spell></supports>
-</spells>"), ref spells);
+</spells>"), ref spells));
 
             Assert.Equal(new[] { 0, 5 }, spells.Keys.OrderBy(id => id));
             SpellData knight = spells[5]; // the first spell of an id wins

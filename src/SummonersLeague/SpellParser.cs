@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using SummonersLeague.Action;
 using SummonersLeague.Ability;
 using SummonersLeague.Bot;
@@ -98,16 +99,16 @@ namespace SummonersLeague
 						int.TryParse( val, out ProfileManager.GAME_TIME );
 						break;
 					case "maxmana":
-						float.TryParse( val, out Mana.Max );
+						float.TryParse( val, NumberStyles.Float, CultureInfo.InvariantCulture, out Mana.Max );
 						break;
 					case "manarate":
-						float.TryParse( val, out Mana.Rate );
+						float.TryParse( val, NumberStyles.Float, CultureInfo.InvariantCulture, out Mana.Rate );
 						break;
 					case "startmana":
-						float.TryParse( val, out Mana.StartValue );
+						float.TryParse( val, NumberStyles.Float, CultureInfo.InvariantCulture, out Mana.StartValue );
 						break;
 					case "gamespeed":
-						float.TryParse( val, out GameManager.gameSpeed );
+						float.TryParse( val, NumberStyles.Float, CultureInfo.InvariantCulture, out GameManager.gameSpeed );
 						break;
 					default:
 						break;
@@ -165,7 +166,7 @@ namespace SummonersLeague
 						}
 						break;
 					case "size":
-						if (float.TryParse(val, out tempF))
+						if (float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out tempF))
 						{
 							spell.Size			= tempF;
 						}
@@ -177,31 +178,31 @@ namespace SummonersLeague
 						TryParseAllInt(val, out spell.dmg);
 						break;
 					case "atkspd":
-						float.TryParse(val, out spell.atkspd);
+						float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out spell.atkspd);
 						break;
 					case "hp":
 						int.TryParse(val, out spell.hp);
 						break;
 					case "movespd":
-						float.TryParse(val, out spell.movespd);
+						float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out spell.movespd);
 						break;
 					case "atkrng":
-						float.TryParse(val, out spell.atkrng);
+						float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out spell.atkrng);
 						break;
 					case "def":
 						TryParseAllInt(val, out spell.def);
 						break;
 					case "castrng":
-						float.TryParse(val, out spell.castrng);
+						float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out spell.castrng);
 						break;
 					case "evasion":
-						float.TryParse(val, out spell.evasion);
+						float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out spell.evasion);
 						break;
 					case "group":
 						int.TryParse(val, out spell.group);
 						break;
 					case "movespdscale":
-						if (float.TryParse(val, out tempF))
+						if (float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out tempF))
 						{
 							spell.MovespdScale	= tempF;
 						}
@@ -286,7 +287,7 @@ namespace SummonersLeague
 		{
 			float parameterValue	= 0;
 			// Retrieve the value of the parameter attribute in the XML document
-			if (!float.TryParse(attribute.Value, out parameterValue))
+			if (!float.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out parameterValue))
 			{
 				// If we fail to parse the float, revert to zero
 				parameterValue	= 0;
@@ -370,7 +371,7 @@ namespace SummonersLeague
 		protected static void ParseAbilityParameter(XmlAttribute attribute, Ability.Information info)
 		{
 			float val		= 0.0f;
-			if (!float.TryParse(attribute.Value, out val))
+			if (!float.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 			{
 				val			= 0;
 			}
