@@ -110,6 +110,24 @@ namespace SummonersLeague.Tests
         }
 
         [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Health_OnAServerWithoutClientDamageAndKillStillKill(bool kill)
+        {
+            Health health = new GameObject("unit").AddComponent<Health>(); // not spawned on a client
+            health.MaxHealth = 2;
+            Assert.Equal(2, health.CurHealth);
+            int deaths = 0;
+            health.DeathCallback += go => deaths++;
+
+            if (kill) health.Kill();
+            else health.DoDamage(Hit(2, Modifier.IgnoreEvasion));
+
+            Assert.Equal(0, health.CurHealth);
+            Assert.Equal(1, deaths);
+        }
+
+        [Theory]
         [InlineData(false, new[] { false, true, true, true })]
         [InlineData(true, new[] { false, true, false, true })]
         public void Timer_UpdateAndCheckTimer(bool reset, bool[] expected)

@@ -171,6 +171,7 @@ namespace SummonersLeague
 				}
 			}
 
+			this.curHealthDirty = true;
 			//No matter what case, something is always set
 			//This saves us from having to check the callbacks in three different cases
 			if (curHealthCallback != null) curHealthCallback(this.CurHealth);
@@ -230,6 +231,7 @@ namespace SummonersLeague
 
         protected void SetAllHealthBoxes(Int32 value) {
             for (Int32 i = 0; i < this.health.Count; i++) this.health[i] = value;
+            this.curHealthDirty = true;
         }
 
 		public void UnregDeathCallback(OnDeath function) {
