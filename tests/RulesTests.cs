@@ -338,6 +338,33 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void SummonerHealth_ADestroyedDisplayIsNotBoundToALaterSummoner()
+        {
+            StartGame();
+            ProfileManager.Instance.playerNet = Engine.CreatePrefab("Player").AddComponent<PlayerNetwork>();
+            SpriteNumbers numbers = new GameObject("Numbers").AddComponent<SpriteNumbers>();
+            UnityEngine.UI.Text text = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            SetField(numbers, "numberText", text);
+            SummonerHealth display = new GameObject("OpponentHealth").AddComponent<SummonerHealth>();
+            display.localSummoner = false;
+            SetField(display, "spriteNumbers", numbers);
+            Engine.Step(0.02f); // no summoner yet: it waits for one
+            Object.Destroy(display.gameObject);
+            Engine.Step(0.02f);
+
+            GameObject summoner = Engine.CreatePrefab("Summoner");
+            summoner.AddComponent<Health>();
+            Spell spell = summoner.AddComponent<Spell>();
+            spell.Data = new SpellData { id = 0 };
+            spell.clientID = 5;
+            UnitManager.Register(spell);
+            UnitManager.Unregister(spell);
+
+            Assert.True(string.IsNullOrEmpty(text.text), text.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void MenuSpellCard_LockingAnActiveCardDeactivatesIt()
         {
             var go = new GameObject("MenuSpellCard");

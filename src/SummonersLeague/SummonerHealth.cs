@@ -7,6 +7,8 @@ namespace SummonersLeague
 		#region variables
 		[SerializeField] protected SpriteNumbers spriteNumbers;
 		public bool localSummoner = true;
+		private PlayerNetwork.LocalPlayerSpawned onLocalPlayerSpawned;
+		private UnitManager.NewUnit onNewSummoner;
 		#endregion
 
 		#region MonoBehavior Callbacks
@@ -28,8 +30,14 @@ namespace SummonersLeague
 			}
 			else
 			{
-				PlayerNetwork.localPlayerSpawned += delegate (PlayerNetwork playerNetwork) { FindSummoner(playerNetwork.netId.Value); };
+				PlayerNetwork.localPlayerSpawned += onLocalPlayerSpawned = delegate (PlayerNetwork playerNetwork) { FindSummoner(playerNetwork.netId.Value); };
 			}
+		}
+
+		private void OnDestroy()
+		{
+			PlayerNetwork.localPlayerSpawned -= onLocalPlayerSpawned;
+			UnitManager.NewSummonerCallback -= onNewSummoner;
 		}
 
 		private void FindSummoner(uint localTeamID)
@@ -51,9 +59,9 @@ namespace SummonersLeague
 
 			if (!foundSummoner)
 			{
-				// This handler is never removed, so every later matching summoner rebinds the
-				// display.
-				UnitManager.NewSummonerCallback += delegate (Spell summoner)
+				// This handler stays until the display is destroyed, so every later matching
+				// summoner rebinds the display.
+				UnitManager.NewSummonerCallback += onNewSummoner = delegate (Spell summoner)
 				{
 					if ((localSummoner && summoner.clientID == localTeamID) || (!localSummoner && summoner.clientID != localTeamID))
 					{
