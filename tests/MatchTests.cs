@@ -319,6 +319,60 @@ namespace SummonersLeague.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        private static Health.Damage Hit(int damage) =>
+            new Health.Damage { damage = damage, modifiers = new FlagEnumContainer<Health.Damage.Modifier>(Health.Damage.Modifier.IgnoreEvasion) };
+
+        [Fact]
+        public void HealthBar_ADamagedUnitsBarTurnsToTheCameraWithoutTilting()
+        {
+            StartMatch();
+            Run("drag " + Hand + "0 540 700"); // the Grunt
+            Spell grunt = Units(Me.netId.Value, 1)[0];
+
+            grunt.Health.DoDamage(Hit(1));
+            Run("wait 0.1");
+
+            Transform bar = grunt.HealthBar.transform;
+            Vector3 toCamera = Camera.main.transform.position - bar.position;
+            toCamera.y = 0;
+            Assert.True(bar.gameObject.activeInHierarchy);
+            Assert.Equal(0f, bar.forward.y, 3);
+            Assert.True(Vector3.Dot(bar.forward, toCamera.normalized) > 0.999f, bar.forward + " vs " + toCamera);
+        }
+
+        [Fact]
+        public void HealthBar_DamageJustAfterItFilledUpAgainKeepsItShown()
+        {
+            StartMatch();
+            Run("drag " + Hand + "0 540 700"); // the Grunt
+            Spell grunt = Units(Me.netId.Value, 1)[0];
+            grunt.Health.DoDamage(Hit(1));
+            Run("wait 1");
+
+            grunt.Health.DoDamage(Hit(-1));
+            Host.Commands.Step(15); // the box has filled; the bar hides in 0.4 s
+            grunt.Health.DoDamage(Hit(1));
+            Run("wait 1");
+
+            Assert.True(grunt.HealthBar.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void DeathEffect_SpawnsAtTheKilledUnitsMiddle()
+        {
+            StartMatch();
+            Run("drag " + Hand + "0 540 700"); // the Grunt
+            Spell grunt = Units(Me.netId.Value, 1)[0];
+
+            grunt.Health.Kill();
+
+            Assert.True(WaitFor(() => Shown("DeathEffect"), 3));
+            Vector3 middle = grunt.transform.position + Vector3.up; // its DeathEffectSpawn
+            Assert.True(Vector3.Distance(middle, GameObject.Find("DeathEffect").transform.position) < 0.01f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void RangedAttack_WithoutProjectileStillDamages()
         {

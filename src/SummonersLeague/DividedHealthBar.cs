@@ -117,12 +117,12 @@ public class DividedHealthBar : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Turns the bar toward the camera at the bar's own depth, so only the yaw changes and the bar
+	/// Turns the bar toward the camera at the bar's own height, so only the yaw changes and the bar
 	/// never tilts.
 	/// </summary>
 	private void LateUpdate() {
 		Vector3 cameraPos = Camera.main.transform.position;
-		cameraPos.z = transform.position.z;
+		cameraPos.y = transform.position.y;
 		transform.LookAt(cameraPos);
 		if (mySummoner) {
 			transform.position = spell.transform.position + offset + dir * 3.0f;
@@ -143,6 +143,7 @@ public class DividedHealthBar : MonoBehaviour {
 		for (int i=targetHealth.Count;i<health.Count;++i) {
 			targetHealth.Add(curHealthList[i]);
 		}
+		delayRoutine.Stop();
 		gameObject.SetActive(true);
 		HandleHealthUpdate(health);
 	}

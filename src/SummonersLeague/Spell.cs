@@ -449,8 +449,9 @@ namespace SummonersLeague
         {
             Vector3 middleOfObject = Vector3.zero;
 
-            // GetComponentsInChildren includes this object's own transform.
-            List<Transform> childObjects = this.GetComponentsInChildren<Transform>().ToList<Transform>();
+            // GetComponentsInChildren includes this object's own transform, and inactive ones, as the
+            // destroy handler searches after deactivating the spell.
+            List<Transform> childObjects = this.GetComponentsInChildren<Transform>(true).ToList<Transform>();
 
             // Retrieve the middle of the object by finding a gameobject with a special tag on this spell
             for (int i = 0; i < childObjects.Count; i++)
