@@ -288,6 +288,21 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void CastIndicator_ShownWithNoZoneActiveKeepsRunning()
+        {
+            StartMatch();
+            ZoneManager zones = Object.FindObjectOfType<ZoneManager>();
+            zones.ShowZones(new FlagEnumContainer<ZoneManager.Zone>(), false);
+            Input.mousePosition = new Vector2(540, 700);
+
+            zones.ShowCastIndicator();
+            Host.Commands.Step(5);
+
+            Assert.True(Shown("ZoneManager/CastIndicator"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void CameraControls_AVerticalDragTurnsTheCameraAndShowsItsAngle()
         {
             StartMatch();
