@@ -62,12 +62,13 @@ public abstract class LaneSupport : NetworkBehaviour {
     }
 
     /// <summary>
-    /// Restarts the timer with whichever is shorter: the remaining original lifetime or the new
-    /// value. The lifetime can therefore only be shortened.
+    /// Restarts the timer with whichever is shorter: the remaining lifetime or the new value, which
+    /// then counts as the lifetime from the restart. The lifetime can therefore only be shortened.
     /// </summary>
     protected void SetNewMaxLifeTime(Single newLifeTimeLeft) {
         Single timeSinceStart = Time.timeSinceLevelLoad-timeStarted;
         Single bestTime = Mathf.Min(this.lifeTime-timeSinceStart,newLifeTimeLeft);
+        this.lifeTime = bestTime;
         this.lifeTimeRoutine.Start(LifeTimer(bestTime));
     }
 

@@ -398,7 +398,7 @@ namespace SummonersLeague
                             if (mouse_to_closest.magnitude > 0.000001)
                             {
                                 Vector3 direction = mouse_to_closest.normalized;
-                                float distFromCenter = (horizontalClosestPos - Middle_Divider.center).magnitude;
+                                float distFromCenter = (horizontalClosestPos - Middle_Divider.bounds.center).magnitude;
                                 if (distFromCenter < mdRadius)
                                 {
                                     // Pushes the point outward along the mouse-to-clamped
@@ -413,8 +413,8 @@ namespace SummonersLeague
                                 // When the clamp did not move the point, there is no direction to
                                 // push along, so it is placed on the divider circle, on the
                                 // mouse's side of the center.
-                                Vector3 dirFromCenter = -(Middle_Divider.center - horizontalMousePos).normalized;
-                                horizontalClosestPos = Middle_Divider.center + dirFromCenter * mdRadius;
+                                Vector3 dirFromCenter = -(Middle_Divider.bounds.center - horizontalMousePos).normalized;
+                                horizontalClosestPos = Middle_Divider.bounds.center + dirFromCenter * mdRadius;
                             }
                         }
 
