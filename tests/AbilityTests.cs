@@ -34,6 +34,24 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void Taunt_OnANewUnitTauntsOnlyTheEnemiesThatSpawnInItsRange()
+        {
+            StartMatch();
+            ProfileManager.Instance.xmlParser.Spells[3].Abilities[Ability.Type.Taunt].triggers[Ability.TriggerType.OnNewUnit] = false;
+            Me.manabar.CurMana = Mana.Max;
+            Assert.True(Me.CastMinion(3, new Vector3(6, 0, 0)));
+            Run("wait 0.1");
+            Spell brute = Assert.Single(Units(Me.netId.Value, 3));
+            Assert.True(Me.CastMinion(1, new Vector3(6, 0, 1)));
+            Assert.True(MatchTests.Bot.CastSpell(1, new Vector3(7.5f, 0, 0)));
+            Run("wait 0.1");
+
+            Assert.All(Units(Me.netId.Value, 1), g => Assert.False(g.effects.IsFlagSet(Spell.Effects.Taunted)));
+            Assert.All(Units(BotTeam, 1), g => Assert.Same(brute, g.Target));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void Stealth_EnemiesPassTheSneakByUntilItsFirstHit()
         {
             StartMatch();
@@ -76,6 +94,19 @@ namespace SummonersLeague.Tests
         }
 
         [Fact]
+        public void Explode_OnANewUnitTheBeholderIgnoresItsOwnSpawn()
+        {
+            StartMatch();
+            ProfileManager.Instance.xmlParser.Spells[6].Abilities[Ability.Type.Explode].triggers[Ability.TriggerType.OnNewUnit] = false;
+            Me.manabar.CurMana = Mana.Max;
+            Assert.True(Me.CastMinion(6, new Vector3(6, 0, 0)));
+            Run("wait 0.5");
+
+            Assert.False(Assert.Single(Units(Me.netId.Value, 6)).Health.IsDead());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void Leadership_TheCaptainRaisesTheDamageOfFriendlyMinionsWithinItsRange()
         {
             StartMatch();
@@ -96,6 +127,24 @@ namespace SummonersLeague.Tests
             Spell near = Units(BotTeam, 2).Single(u => u != far);
             Assert.True(WaitFor(() => near.Data.dmg == 2, 3));
             Assert.Equal(1, far.Data.dmg);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void Leadership_TriggeredAgainItStillLeadsEachMinionOnce()
+        {
+            StartMatch();
+            ProfileManager.Instance.xmlParser.Spells[8].Abilities[Ability.Type.Leadership].triggers[Ability.TriggerType.OnTrigger] = false;
+            Me.manabar.CurMana = Mana.Max;
+            Assert.True(Me.CastMinion(1, new Vector3(6, 0, 6))); // out of the Captain's range
+            Assert.True(Me.CastMinion(8, new Vector3(6, 0, -2)));
+            Run("wait 0.1", "click Captain(Clone)", "click Captain(Clone)"); // a double tap does it again
+            Spell captain = Assert.Single(Units(Me.netId.Value, 8));
+            List<Spell> grunts = Units(Me.netId.Value, 1);
+            grunts.ForEach(g => g.transform.position = captain.transform.position + Vector3.forward);
+
+            Run("wait 2.5");
+            Assert.All(grunts, g => Assert.Equal(2, g.Data.dmg));
             Assert.Empty(Engine.Exceptions);
         }
     }

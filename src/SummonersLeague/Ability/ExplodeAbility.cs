@@ -45,8 +45,8 @@ namespace SummonersLeague.Ability
             float range = 0f;
             _info.parameters.TryGetValue("Range", out range);
             // The coroutine runs on GameManager because coroutines on the spell stop when it is
-            // destroyed. Damage is current health, read before Kill below.
-            GameManager.Instance.StartCoroutine(DelayedExplosion(time, spell.transform.position, range, spell.Health.CurHealth));
+            // destroyed. Damage is current health (0 without Health), read before Kill below.
+            GameManager.Instance.StartCoroutine(DelayedExplosion(time, spell.transform.position, range, spell.Health != null ? spell.Health.CurHealth : 0));
 
             Health hp = spell.GetComponent<Health>();
 

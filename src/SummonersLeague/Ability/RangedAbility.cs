@@ -37,7 +37,7 @@ namespace SummonersLeague.Ability
         #region Base functions
 
         public override void OnNewUnitSpawned(Spell unit, Spell spell) {
-            if (IsSuitableTarget(unit, spell)) {
+            if (IsSuitableTarget(unit, spell) && !trackedGameObjects.Contains(unit)) {
                 trackedGameObjects.Add(unit);
 
                 // Units without Health are dropped on destroy instead of on death.
@@ -64,8 +64,14 @@ namespace SummonersLeague.Ability
             List<Spell> allSpells = UnitManager.GetAllUnits();
 
             foreach (var spell in allSpells) {
-                if (IsSuitableTarget(spell, self)) {
+                if (IsSuitableTarget(spell, self) && !trackedGameObjects.Contains(spell)) {
                     trackedGameObjects.Add(spell);
+
+                    if (spell.Health != null) {
+                        spell.Health.DeathCallback += StopTracking;
+                    } else {
+                        spell.destroyCallback += StopTracking;
+                    }
                 }
             }
         }

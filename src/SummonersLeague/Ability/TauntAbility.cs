@@ -36,7 +36,7 @@ namespace SummonersLeague.Ability
         public override void OnNewUnitSpawned(Spell unit, Spell spell) {
             Vector3 result = spell.transform.position - unit.transform.position;
 
-            if (result.magnitude < range) {
+            if (result.magnitude < range && unit.clientID != spell.clientID && !unit.Health.IsDead()) {
                 TauntUnit(unit, spell);
             }
         }
