@@ -403,5 +403,34 @@ namespace SummonersLeague.Tests
             Assert.True(WaitFor(() => enemy.Health.CurHealth < enemy.Health.MaxHealth, 20));
             Assert.Empty(Engine.Exceptions);
         }
+
+        [Fact]
+        public void MeleeAttack_TheClipOfItsTriggerDecidesWhetherDamageWaitsForAnEvent()
+        {
+            StartMatch();
+            var prefabs = (List<GameObject>)typeof(CreatureFactory).GetField("prefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Me.creatureFactory);
+            RuntimeAnimatorController grunt = prefabs.Find(p => p.name == "Grunt").GetComponent<Animator>().runtimeAnimatorController;
+            // The "Attack" clip carries the event; the "MeleeAttack" clip, which the trigger plays, has none.
+            grunt.animationClips = grunt.animationClips.Append(new AnimationClip { name = "MeleeAttack", length = 0.6f }).ToArray();
+            Spell enemy = UnitManager.GetSummoner(Bot.PlayerNetwork.netId.Value);
+
+            Assert.True(Me.CastMinion(1, new Vector3(-8, 0, 0)));
+            Assert.True(WaitFor(() => enemy.Health.CurHealth < enemy.Health.MaxHealth, 5));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void NavMeshMovement_ASpeedChangeWithoutATargetReachesTheAgent()
+        {
+            StartMatch();
+            Assert.True(Me.CastMinion(1, new Vector3(6, 0, 0)));
+            Run("wait 0.1");
+            Spell grunt = Units(Me.netId.Value, 1)[0];
+
+            grunt.Target = null;
+            grunt.sdHandler.AddModifier(new SpellData { MovespdScale = 1.5f });
+            Assert.Equal(grunt.Data.movespd * 1.5f * GameManager.gameSpeed, grunt.NavMeshAgent.speed, 0.001f);
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

@@ -124,11 +124,13 @@ namespace SummonersLeague.Action
             foreach (AnimationClip clip in self.Animator.runtimeAnimatorController.animationClips)
             {
                 // The "Attack" clip is also accepted, so an event on it still delays damage for a
-                // MeleeAttack trigger.
-                if(String.Compare(clip.name, attackAnimationName, true) == 0 ||
+                // MeleeAttack trigger; a clip named as the trigger decides, wherever it is listed.
+                bool triggerClip = String.Compare(clip.name, attackAnimationName, true) == 0;
+                if(triggerClip ||
                     String.Compare(clip.name, FallbackAnimationName, true) == 0)
                 {
                     hasAnimation = true;
+                    hasAnimationEvent = false;
 
                     // Check for animation event
                     foreach (AnimationEvent @event in clip.events)
@@ -139,7 +141,7 @@ namespace SummonersLeague.Action
                             break;
                         }
                     }
-                    break;
+                    if (triggerClip) break;
                 }
             }
         }

@@ -53,6 +53,7 @@ namespace SummonersLeague.Action
             nmAgent.enabled = true;
 
             UpdateSpeed();
+            GenerateAreaCosts();
 
             // A new target restarts the turn and wakes the routine so the path updates without
             // waiting the interval.
@@ -129,7 +130,7 @@ namespace SummonersLeague.Action
 
         public override void OnSpellDataModified()
         {
-            if(nmAgent == null || self.Target == null)
+            if(nmAgent == null)
             {
                 return;
             }
