@@ -228,10 +228,12 @@ namespace SummonersLeague.Tests
 
         /// <summary>Default weights value the Sneak 8.4 (cost 2), the Grunt 6.55 (2), the Rock Thrower 7.6 (3), the Brute 17.925 (4).</summary>
         [Theory]
-        [InlineData(0, 0, 4)]   // empty field: the best value per cost; Disintegration has no target
-        [InlineData(4, 0, 1)]   // its own Sneak on the field quarters another Sneak's score
-        [InlineData(0, 3, 109)] // removing the player's Brute beats adding a Sneak
-        public void ClassicBot_CastsTheCardThatRaisesItsStrengthMostOnceItHasMoreManaThanItCosts(int botUnit, int playerUnit, int expected)
+        [InlineData(0, 0, 4, 109)]   // empty field: the best value per cost; Disintegration has no target
+        [InlineData(4, 0, 1, 109)]   // its own Sneak on the field quarters another Sneak's score
+        [InlineData(0, 3, 109, 109)] // removing the player's Brute beats adding a Sneak
+        [InlineData(4, 3, 3, 3)]     // behind, a second Sneak's loss is quadrupled, not quartered
+        [InlineData(4, 3, 1, 108)]   // Earthshake, with nothing frozen, costs what it costs
+        public void ClassicBot_CastsTheCardThatRaisesItsStrengthMostOnceItHasMoreManaThanItCosts(int botUnit, int playerUnit, int expected, int fourthCard)
         {
             MatchTests.StartMatch();
             PlayerNetwork botNet = MatchTests.Bot.PlayerNetwork;
@@ -240,10 +242,13 @@ namespace SummonersLeague.Tests
             if (playerUnit != 0) Run("drag " + MatchTests.Hand + MatchTests.Me.deck.Hand.IndexOf(playerUnit) + " 540 700");
             Run("wait 1");
             Assert.Equal(new[] { botUnit, playerUnit }.Count(id => id != 0), UnitManager.GetAllUnits().Count(u => !UnitManager.IsSummoner(u)));
-            botNet.deck.SpellDeck = new List<int> { 1, 2, 4, 109, 3 };
+            botNet.deck.SpellDeck = new List<int> { 1, 2, 4, fourthCard, 5 };
             List<int> hand = botNet.deck.Hand.ToList();
             var bot = new ClassicBot(MatchTests.Bot);
 
+            botNet.manabar.CurMana = Mana.Max;
+            bot.CastSpellCheck(); // the first check only picks
+            Assert.Equal(hand, botNet.deck.Hand);
             botNet.manabar.CurMana = ProfileManager.Instance.xmlParser.Spells[expected].cost;
             bot.CastSpellCheck();
             Assert.Equal(hand, botNet.deck.Hand);

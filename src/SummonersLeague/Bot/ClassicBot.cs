@@ -118,9 +118,9 @@ namespace SummonersLeague.Bot
         /// </summary>
         public override void CastSpellCheck()
         {
-            chosenSpell = CalculateBestMove();
-
-            if (chosenSpell != NoSpellChosen)
+            if (chosenSpell == NoSpellChosen)
+                chosenSpell = CalculateBestMove();
+            else
             {
                 SpellData spellData = ProfileManager.Instance.xmlParser.GetSpells()[chosenSpell];
 
@@ -232,9 +232,10 @@ namespace SummonersLeague.Bot
                 if (tempScore == float.MinValue)
                     continue;
 
-                // Divides by 4^n for n copies already on the field: one copy divides the score by
-                // 4, two by 16, discouraging stacking the same unit.
-                tempScore /= ScaleMoveStrengthBasedOnAlreadyCastedSpells(myUnits, opponent.PlayerNetwork.deck.Hand[i]);
+                // Scales by 4^n for n copies already on the field: one copy divides a positive score
+                // by 4 (multiplies a negative one), two by 16, discouraging stacking the same unit.
+                float scale = ScaleMoveStrengthBasedOnAlreadyCastedSpells(myUnits, opponent.PlayerNetwork.deck.Hand[i]);
+                tempScore = tempScore < 0 ? tempScore * scale : tempScore / scale;
 
                 tempScore -= currentStrength;
 
@@ -483,6 +484,7 @@ namespace SummonersLeague.Bot
 
         protected void CalculateEarthshakeMoveValuesAndCosts(SpellData spellData, List<SpellData> myUnits, List<SpellData> opponentsUnits, ref float myValue, ref float myCost, ref float oppValue, ref float oppCost)
         {
+            myCost += spellData.cost;
             List<Spell> opponentUnits = UnitManager.GetAllUnits<uint>(UnitManager.IsEnemyUnit, opponent.PlayerNetwork.netId.Value);
             foreach (var unit in opponentUnits)
             {
