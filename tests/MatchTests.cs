@@ -334,9 +334,6 @@ namespace SummonersLeague.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        private static Health.Damage Hit(int damage) =>
-            new Health.Damage { damage = damage, modifiers = new FlagEnumContainer<Health.Damage.Modifier>(Health.Damage.Modifier.IgnoreEvasion) };
-
         [Fact]
         public void HealthBar_ADamagedUnitsBarTurnsToTheCameraWithoutTilting()
         {
@@ -344,7 +341,7 @@ namespace SummonersLeague.Tests
             Run("drag " + Hand + "0 540 700"); // the Grunt
             Spell grunt = Units(Me.netId.Value, 1)[0];
 
-            grunt.Health.DoDamage(Hit(1));
+            grunt.Health.DoDamage(RulesTests.Hit(1, Health.Damage.Modifier.IgnoreEvasion));
             Run("wait 0.1");
 
             Transform bar = grunt.HealthBar.transform;
@@ -361,12 +358,12 @@ namespace SummonersLeague.Tests
             StartMatch();
             Run("drag " + Hand + "0 540 700"); // the Grunt
             Spell grunt = Units(Me.netId.Value, 1)[0];
-            grunt.Health.DoDamage(Hit(1));
+            grunt.Health.DoDamage(RulesTests.Hit(1, Health.Damage.Modifier.IgnoreEvasion));
             Run("wait 1");
 
-            grunt.Health.DoDamage(Hit(-1));
+            grunt.Health.DoDamage(RulesTests.Hit(-1, Health.Damage.Modifier.IgnoreEvasion));
             Host.Commands.Step(15); // the box has filled; the bar hides in 0.4 s
-            grunt.Health.DoDamage(Hit(1));
+            grunt.Health.DoDamage(RulesTests.Hit(1, Health.Damage.Modifier.IgnoreEvasion));
             Run("wait 1");
 
             Assert.True(grunt.HealthBar.gameObject.activeSelf);

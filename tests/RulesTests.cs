@@ -38,7 +38,7 @@ namespace SummonersLeague.Tests
             return health;
         }
 
-        private static Health.Damage Hit(int damage, params Modifier[] modifiers)
+        internal static Health.Damage Hit(int damage, params Modifier[] modifiers)
         {
             return new Health.Damage { damage = damage, modifiers = new FlagEnumContainer<Modifier>(modifiers) };
         }
