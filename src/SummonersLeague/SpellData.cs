@@ -531,23 +531,23 @@ namespace SummonersLeague
         /// any key in second is removed whatever its value. Values are assigned as they are, not
         /// passed through copy constructors as in Clone.
         /// </summary>
-        private static void AddOrSubtractDictionaries<T, t>(Dictionary<T, t> first, Dictionary<T, t> second, ref Dictionary<T, t> result, bool addDictionaries = true)
+        private static void AddOrSubtractDictionaries<TKey, TValue>(Dictionary<TKey, TValue> first, Dictionary<TKey, TValue> second, ref Dictionary<TKey, TValue> result, bool addDictionaries = true)
         {
             if (result == null)
             {
                 if (first != null)
                 {
                     // This constructor uses the default key comparer, not the comparer of first.
-                    result = new Dictionary<T, t>(first);
+                    result = new Dictionary<TKey, TValue>(first);
                }
                 else
                 {
-                    result = new Dictionary<T, t>();
+                    result = new Dictionary<TKey, TValue>();
                 }
             }
             else
             {
-                foreach (KeyValuePair<T,t> kvp in first)
+                foreach (KeyValuePair<TKey,TValue> kvp in first)
                 {
                     result[kvp.Key] = kvp.Value;
                 }
@@ -555,7 +555,7 @@ namespace SummonersLeague
 
             if (second != null)
             {
-                foreach (KeyValuePair<T, t> kvp in second)
+                foreach (KeyValuePair<TKey, TValue> kvp in second)
                 {
                     if (addDictionaries == true)
                     {
