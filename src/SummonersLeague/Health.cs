@@ -111,7 +111,7 @@ namespace SummonersLeague
 			if (damage.damage == 0) return;
 			// This exact damage value is a special code that kills the unit regardless of evasion
 			// or armor.
-			if (damage.damage == -123456789) {
+			if (damage.damage == SpellData.all) {
 				Kill(onKill);
 				return;
 			}

@@ -570,7 +570,7 @@ namespace SummonersLeague
 			value			= 0;
 			if (text == "all")
 			{
-				value = -123456789;
+				value = SpellData.all;
 				result = true;
 			}
 			else if(int.TryParse(text, out value))
