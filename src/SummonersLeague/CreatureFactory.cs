@@ -115,7 +115,7 @@ namespace SummonersLeague
         public void CmdSpawnSummoner(uint team)
         {
             Transform spawn = GetAppropriateSpawn(team).transform;
-            SpawnCreature(GetSpellData(0), team, spawn.position, spawn.rotation);
+            SpawnCreature(GetSpellData((int)SpellUtil.ID.Summoner), team, spawn.position, spawn.rotation);
         }
 
         protected Spell SpawnCreature(SpellData data, uint team, Vector3 position, Quaternion rotation)

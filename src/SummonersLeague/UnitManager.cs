@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using SummonersLeague.Utils;
 
 namespace SummonersLeague
 {
@@ -34,7 +35,7 @@ namespace SummonersLeague
 
         public static bool IsSummoner(Spell unit)
         {
-            return unit.Data.id == 0;
+            return unit.Data.id == (int)SpellUtil.ID.Summoner;
         }
 
         /// <summary>
