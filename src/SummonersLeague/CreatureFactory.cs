@@ -127,7 +127,7 @@ namespace SummonersLeague
                 return null;
             }
 
-            GameObject go = (GameObject)Instantiate(prefab, position, rotation);
+            GameObject go = Instantiate(prefab, position, rotation);
             Spell spell = go.GetComponent<Spell>();
             spell.clientID = team;
             spell.RpcSetupSpellData(data.id);
@@ -292,7 +292,7 @@ namespace SummonersLeague
             GameObject prefab = GetPrefab(data);
             if (prefab != null)
             {
-                GameObject go = (GameObject)Instantiate(prefab, position, Quaternion.identity);
+                GameObject go = Instantiate(prefab, position, Quaternion.identity);
                 PoolofDrool pool = go.GetComponent<PoolofDrool>();
                 if (pool != null)
                     pool.Init(data);

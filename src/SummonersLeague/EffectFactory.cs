@@ -63,7 +63,7 @@ namespace SummonersLeague
             if (!pools.TryGetValue(type, out pool))
             {
                 GameObject prefab = effectPrefabs.Find(effect => effect.name == type.ToString());
-                pool = prefab != null ? new ObjectPooling(prefab, original => (GameObject)Instantiate(original)) : null;
+                pool = prefab != null ? new ObjectPooling(prefab, original => Instantiate(original)) : null;
                 pools[type] = pool;
             }
             if (pool == null)

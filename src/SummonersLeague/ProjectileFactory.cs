@@ -53,7 +53,7 @@ namespace SummonersLeague
             if (!pools.TryGetValue(type, out pool))
             {
                 GameObject prefab = projectilePrefabs.Find(projectile => projectile.name == type.ToString());
-                pool = prefab != null ? new ObjectPooling(prefab, original => (GameObject)Instantiate(original)) : null;
+                pool = prefab != null ? new ObjectPooling(prefab, original => Instantiate(original)) : null;
                 pools[type] = pool;
             }
             GameObject go = pool != null ? pool.GetObject() : null;

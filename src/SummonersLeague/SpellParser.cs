@@ -304,7 +304,7 @@ namespace SummonersLeague
 		{
 			// A repeated ability element merges into the existing entry: its triggers and
 			// parameters are added or overwritten, not reset.
-			Ability.Type ability	= (Ability.Type) Ability.AbilityUtils.StringToType(node.InnerText);
+			Ability.Type ability	= Ability.AbilityUtils.StringToType(node.InnerText);
 			
 			if (!spelldata.Abilities.ContainsKey(ability))
 			{
