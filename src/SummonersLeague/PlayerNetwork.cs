@@ -444,10 +444,10 @@ namespace SummonersLeague {
             List<Spell> victims =
                 UnitManager.GetAllUnits<Vector4,Spell> (IsWithinRange, positionAndRange, exploder);
 
-            Vector2 InSeperableV2 = new Vector3(position.x, position.z);
+            Vector2 explosionCenter = new Vector3(position.x, position.z);
             for (int i = 0; i < victims.Count; i++) {
                 Vector2 subjectCords = new Vector2 (victims[i].transform.position.x, victims[i].transform.position.z);
-                float distanceFromExplosion = (InSeperableV2 - subjectCords).magnitude - victims[i].Collider.radius;
+                float distanceFromExplosion = (explosionCenter - subjectCords).magnitude - victims[i].Collider.radius;
                 // if it's outside the range (using the center as origin and its radius as the size) then clamp results between 0 & 1;
                 float mod = 1.0f - (distanceFromExplosion / ((range != 0) ? range : 1));
                 mod = Mathf.Clamp (mod, 0, 1);
