@@ -58,8 +58,7 @@ namespace SummonersLeague {
 
             MatchUIManager m_UI = GameObject.Find("MatchCanvas").GetComponent<MatchUIManager>();
             if (isLocalPlayer) {
-                PlayerNetwork localplayer = this;
-                ProfileManager.Instance.playerNet = localplayer;
+                ProfileManager.Instance.playerNet = this;
                 NetworkHUD.Instance.OnClientConnected();
                 creatureFactory.RegisterAllPrefabs();
 
@@ -418,7 +417,7 @@ namespace SummonersLeague {
                 return;
             }
             if (ProfileManager.Instance.playerNet != null) {
-                getLocalPlayerCallback (ProfileManager.Instance.playerNet as PlayerNetwork);
+                getLocalPlayerCallback (ProfileManager.Instance.playerNet);
             } else {
                 PlayerNetwork.localPlayerSpawned += getLocalPlayerCallback;
             }
