@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using SummonersLeague.Utils;
 
 namespace SummonersLeague
 {
@@ -69,7 +70,7 @@ namespace SummonersLeague
         public static bool IsValidCard(int id)
         {
             SpellData data;
-            return id != 0 && ProfileManager.Instance.xmlParser.Spells.TryGetValue(id, out data) && data.isCastable;
+            return id != (int)SpellUtil.ID.Summoner && ProfileManager.Instance.xmlParser.Spells.TryGetValue(id, out data) && data.isCastable;
         }
     }
 }

@@ -455,7 +455,7 @@ namespace SummonersLeague {
                     damage = dmg
                 };
                 victims[i].Health.DoDamage(damage, null);
-                if(victims[i].Data.id != 0) {
+                if(victims[i].Data != SpellUtil.ID.Summoner) {
                     Vector3 dir = ((victims[i].transform.position - position)).normalized;
                     victims[i].StartCoroutine (PushBackSpell (victims[i].gameObject, dir));
                     victims[i].Effect.Flinch(1, false);
