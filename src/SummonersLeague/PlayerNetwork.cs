@@ -894,49 +894,43 @@ namespace SummonersLeague {
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = forceAll;
             bool result;
-            if (flag)
+            if (forceAll)
             {
                 writer.Write(this.ready);
                 result = true;
             }
             else
             {
-                bool flag2 = false;
-                bool flag3 = (this.syncVarDirtyBits & 1U) > 0U;
-                if (flag3)
+                bool wroteDirtyBits = false;
+                if ((this.syncVarDirtyBits & 1U) > 0U)
                 {
-                    bool flag4 = !flag2;
-                    if (flag4)
+                    if (!wroteDirtyBits)
                     {
                         writer.WritePackedUInt32(this.syncVarDirtyBits);
-                        flag2 = true;
+                        wroteDirtyBits = true;
                     }
                     writer.Write(this.ready);
                 }
-                bool flag5 = !flag2;
-                if (flag5)
+                if (!wroteDirtyBits)
                 {
                     writer.WritePackedUInt32(this.syncVarDirtyBits);
                 }
-                result = flag2;
+                result = wroteDirtyBits;
             }
             return result;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
         {
-            bool flag = initialState;
-            if (flag)
+            if (initialState)
             {
                 this.ready = reader.ReadBoolean();
             }
             else
             {
-                int num = (int)reader.ReadPackedUInt32();
-                bool flag2 = (num & 1) != 0;
-                if (flag2)
+                int dirtyBits = (int)reader.ReadPackedUInt32();
+                if ((dirtyBits & 1) != 0)
                 {
                     this.ready = reader.ReadBoolean();
                 }
