@@ -383,13 +383,9 @@ namespace SummonersLeague
 
         public bool HasConnectedClients()
         {
-            bool connected = false;
-
             // Uses more than one connection as the test, so a host's own connection alone does not
             // count as a connected client.
-            connected = NetworkServer.connections.Count > 1;
-
-            return connected;
+            return NetworkServer.connections.Count > 1;
         }
 
         #region NetworkBehaviour
@@ -399,9 +395,7 @@ namespace SummonersLeague
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool hasData = false;
-
-            return hasData;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
