@@ -472,7 +472,7 @@ namespace SummonersLeague
         {
             // Returns null when no zone is active; the caller then falls back to the raw hit
             // point.
-            Collider closestCollider = null; ;
+            Collider closestCollider = null;
             float distance = Mathf.Infinity;
             foreach (Collider coll in zoneColliders)
             {
