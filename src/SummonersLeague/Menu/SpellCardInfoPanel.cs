@@ -310,7 +310,7 @@ namespace SummonersLeague.Menu
         protected void SetAttackNumber(SpellData data)
         {
             //regular spells with attack power greater than 0 should display attack
-            bool showDamage = data.isMinion || (data.dmg != 0 && data.dmg != -123456789 && !(data.id == 107 || data.id == 104 || data.id == 103 || data.id == 108));
+            bool showDamage = data.isMinion || (data.dmg != 0 && data.dmg != SpellData.all && !(data.id == 107 || data.id == 104 || data.id == 103 || data.id == 108));
             SetAttackNumber(data.dmg, showDamage);
         }
 
