@@ -128,21 +128,21 @@ namespace SummonersLeague.Menu
 		/// Example: "3, 7, x, 12" gives [3, 7, 12]; tokens that are not integers are skipped
 		/// silently.
 		/// </summary>
-		private static List<int>ParseIntList( string deckString )
+		private static List<int>ParseIntList( string listText )
 		{
-			List<int> tmpList = new List<int>();
-			string[] stringNumbers = deckString.Split(separators, System.StringSplitOptions.RemoveEmptyEntries);
-			int temp;
+			List<int> result = new List<int>();
+			string[] stringNumbers = listText.Split(separators, System.StringSplitOptions.RemoveEmptyEntries);
+			int value;
 			
 			foreach( string number in stringNumbers )
 			{
-				if ( int.TryParse( number, out temp ) )
+				if ( int.TryParse( number, out value ) )
 				{
-					tmpList.Add( temp );
+					result.Add( value );
 				}
 			}
 			
-			return( tmpList );
+			return( result );
 		}
 
 		/// <summary>
