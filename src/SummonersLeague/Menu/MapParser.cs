@@ -257,8 +257,7 @@ namespace SummonersLeague.Menu
 		{
 			// The level defaults to DONE, so texts without a recognised "stage" attribute are
 			// grouped under DONE.
-			TutorialManager.TutorialLevel level = new TutorialManager.TutorialLevel();
-			level = TutorialManager.TutorialLevel.DONE;
+			TutorialManager.TutorialLevel level = TutorialManager.TutorialLevel.DONE;
 
 			foreach (XmlAttribute attribute in xmlTutorialTextNode.Attributes)
 			{
@@ -309,8 +308,7 @@ namespace SummonersLeague.Menu
 		/// </summary>
 		private static TutorialManager.TutorialLevel StringToTutorialLevel(string tutorialLevelString)
 		{
-			TutorialManager.TutorialLevel result = new TutorialManager.TutorialLevel();
-			result = TutorialManager.TutorialLevel.DONE;
+			TutorialManager.TutorialLevel result = TutorialManager.TutorialLevel.DONE;
 
 			switch(tutorialLevelString)
 			{
