@@ -37,16 +37,16 @@ public class SpriteManager : MonoBehaviour
 
 	public Sprite GetSprite( string name )
 	{
-		Sprite tex = null;
-		foreach( Sprite texture in sprites )
+		Sprite result = null;
+		foreach( Sprite sprite in sprites )
 		{
-			if( texture.name == name )
+			if( sprite.name == name )
 			{
-				tex = texture;
+				result = sprite;
 				break;
 			}
 		}
-		return tex;
+		return result;
 	}
 
 	void LoadSpritesFromResources()
