@@ -57,7 +57,7 @@ public class MyGridLayout : MonoBehaviour {
     void CalculateGrid() {
         int children_count = children.Count;
 
-        Vector2 childSize = Vector2.one;
+        Vector2 bestGrid = Vector2.one;
         float leastDifference = float.MaxValue;
         Vector2 evaluatedSize = Vector2.zero;
 
@@ -77,11 +77,11 @@ public class MyGridLayout : MonoBehaviour {
             // columns.
             if (evaluatedValue < leastDifference) {
                 leastDifference = evaluatedValue;
-                childSize.x = f1;
-                childSize.y = f2;
+                bestGrid.x = f1;
+                bestGrid.y = f2;
             }
         }
-        grid = childSize;
+        grid = bestGrid;
     }
 
     /// <summary>
