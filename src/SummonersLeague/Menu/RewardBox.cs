@@ -58,12 +58,12 @@ namespace SummonersLeague.Menu
         {
             if (rewards != null && rewards.Count > 0)
             {
-                int temp = rewards[rewards.Count - 1];
+                int card = rewards[rewards.Count - 1];
                 rewards.RemoveAt(rewards.Count - 1);
 
                 // Invalid cards or cards without a sprite are skipped by recursing to the next
                 // one, so a list with none showable closes at once.
-                if (!ShowCard(temp))
+                if (!ShowCard(card))
                 {
                     ShowNextReward();
                 }
