@@ -378,14 +378,14 @@ public class Map : MonoBehaviour {
 
         float positionY = mapPoints[selected].transform.localPosition.y;
 
-        float scrollRealHeight_Fake = mapScrollContent.rect.height;
+        float scrollableHeight = mapScrollContent.rect.height;
         RectTransform scrollRect = mapScroll.GetComponent<RectTransform>();
-        scrollRealHeight_Fake -= scrollRect.rect.height;
+        scrollableHeight -= scrollRect.rect.height;
 
         mapScroll.normalizedPosition = new Vector2
         (
             mapScroll.normalizedPosition.x, 
-            Mathf.Clamp01((positionY + scrollRealHeight_Fake / 2f) / (scrollRealHeight_Fake != 0 ? scrollRealHeight_Fake : 1)
+            Mathf.Clamp01((positionY + scrollableHeight / 2f) / (scrollableHeight != 0 ? scrollableHeight : 1)
         ));
     }
 
