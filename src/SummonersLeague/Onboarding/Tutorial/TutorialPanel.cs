@@ -682,7 +682,7 @@ namespace SummonersLeague.Onboarding.Tutorial
 
         private void ParseTextToIDs(string text, string separator, out int spellID, out int targetID)
         {
-            string spellIDText = null; ;
+            string spellIDText = null;
             string targetIDText = null;
 
             SplitString(text, separator, out spellIDText, out targetIDText);
