@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using SummonersLeague;
 using SummonersLeague.Ability;
 using SummonersLeague.Menu;
 using UnityEngine;

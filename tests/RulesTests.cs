@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SummonersLeague;
 using SummonersLeague.Action;
 using UnityEngine;
 using Xunit;

@@ -1,6 +1,5 @@
 // Stand-in for the engine's UnityEngine.EventSystems: pointer event data, the handler interfaces, and ExecuteEvents
 // (which the host uses to deliver clicks and drags to an object's handlers). No hit testing.
-using System;
 using System.Linq;
 namespace UnityEngine.EventSystems;
 
