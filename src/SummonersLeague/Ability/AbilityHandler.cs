@@ -10,7 +10,7 @@ namespace SummonersLeague.Ability
     {
         protected delegate void AbilityFunction();
         protected delegate void AbilityFunction<T>(T arg);
-        protected delegate void AbilityFunction<T, t>(T arg1, t arg2);
+        protected delegate void AbilityFunction<T1, T2>(T1 arg1, T2 arg2);
 
         public event System.Action OnTrigger;
 
@@ -271,7 +271,7 @@ namespace SummonersLeague.Ability
             }
         }
 
-        private void SafeEventCall<T, t>(AbilityFunction<T, t> func, T arg1, t arg2, bool blockDead = true) {
+        private void SafeEventCall<T1, T2>(AbilityFunction<T1, T2> func, T1 arg1, T2 arg2, bool blockDead = true) {
             if (blockDead) {
                 if (_spell.Health.IsDead()) {
                     return;
