@@ -30,10 +30,10 @@ namespace SummonersLeague.Ability
 
             // The scale grows by its own square: 0.15, then 0.1725, then about 0.2023. The check
             // runs before growth, so one step can pass 0.5 before the next call sets it to 0.5.
-            if (scale < (float)maxScale) {
+            if (scale < maxScale) {
                 scale += scale * scale;
             } else {
-                scale = (float)maxScale;
+                scale = maxScale;
             }
 
             // Each boost pushes its remover, so UndoAbility reverts the most recent boost first.

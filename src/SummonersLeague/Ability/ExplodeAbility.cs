@@ -125,7 +125,7 @@ namespace SummonersLeague.Ability
                 yield return new WaitForFixedUpdate();
                 t += Time.fixedDeltaTime * blastSpeed;
 
-                target.transform.position = Vector3.Lerp(startPos, endPos, Mathf.Sqrt((float)t));
+                target.transform.position = Vector3.Lerp(startPos, endPos, Mathf.Sqrt(t));
             }
             target.transform.position = endPos;
         }
