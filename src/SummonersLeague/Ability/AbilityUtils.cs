@@ -29,9 +29,7 @@ namespace SummonersLeague.Ability
         }
 
         public static string TypeToString(Type type) {
-            string typeString = string.Empty;
-            typeString = type.ToString();
-            return typeString;
+            return type.ToString();
         }
     }
 
