@@ -16,10 +16,10 @@ namespace SummonersLeague.Ability
                 type = (Type)Enum.Parse(typeof(Type), typeString);
             } catch (Exception) {
                 foreach (var t in Enum.GetValues(typeof(Type))) {
-                    Type ab = (Type)t;
+                    Type abilityType = (Type)t;
 
-                    if (string.Compare(typeString, ab.ToString(), true) == 0) {
-                        type = ab;
+                    if (string.Compare(typeString, abilityType.ToString(), true) == 0) {
+                        type = abilityType;
                         break;
                     }
                 }
