@@ -75,14 +75,14 @@ namespace SummonersLeague.Ability
 
             spell.Animator.SetTrigger(Hashes.Unroot);
 
-            float cost = 0f;
+            float manaBoost = 0f;
             // Root multiplies ManaRate by the same factor that Unroot divides by, so a pair
             // cancels: 2.0 becomes 2.3 and then 2.0 again with the default 1.15. ManaBoost must be
             // nonzero.
-            if (!_info.parameters.TryGetValue("ManaBoost", out cost))
-                cost = 1.15f;
+            if (!_info.parameters.TryGetValue("ManaBoost", out manaBoost))
+                manaBoost = 1.15f;
 
-            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate /= cost;
+            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate /= manaBoost;
             awakeningRef = new PoolableReference<AudioObject>(AudioController.Play("Timberhulk_awakening"));
         }
 
@@ -105,11 +105,11 @@ namespace SummonersLeague.Ability
             prio = agent.avoidancePriority;
             agent.avoidancePriority = 0;
 
-            float cost = 0f;
-            if (!_info.parameters.TryGetValue("ManaBoost", out cost))
-                cost = 1.15f;
+            float manaBoost = 0f;
+            if (!_info.parameters.TryGetValue("ManaBoost", out manaBoost))
+                manaBoost = 1.15f;
 
-            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate *= cost;
+            ClientScene.FindLocalObject(new NetworkInstanceId(spell.clientID)).GetComponent<Mana>().ManaRate *= manaBoost;
         }
     }
 }
