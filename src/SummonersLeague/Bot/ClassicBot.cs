@@ -370,14 +370,14 @@ namespace SummonersLeague.Bot
                             {
                                 float tempDiffHealth = 0;
 
-                                SpellData temp = myUnits[i];
+                                SpellData healedData = myUnits[i];
 
                                 // Subtracting dmg raises hp, so the healing amount comes from a
                                 // negative damage value; capped at the unit's base hp.
-                                temp.hp -= spellData.dmg; //use my attack damage for healing amount   
-                                temp.hp = Mathf.Min(temp.hp, spells[temp.id].hp);
+                                healedData.hp -= spellData.dmg; //use my attack damage for healing amount   
+                                healedData.hp = Mathf.Min(healedData.hp, spells[healedData.id].hp);
 
-                                tempDiffHealth = temp.hp - myUnits[i].hp;
+                                tempDiffHealth = healedData.hp - myUnits[i].hp;
 
                                 if (tempDiffHealth > bestTargetHealth)
                                 {
@@ -397,11 +397,11 @@ namespace SummonersLeague.Bot
 
                         // Scored as a unit holding only the healed amount, so its value is hp
                         // times the health weight (cost 0 adds nothing).
-                        SpellData temp2 = new SpellData();
-                        temp2.hp = modifiedData.hp - myUnits[bestTargetIndex].hp;
+                        SpellData healedAmount = new SpellData();
+                        healedAmount.hp = modifiedData.hp - myUnits[bestTargetIndex].hp;
 
-                        myValue += GetUnitValue(temp2);
-                        myCost += temp2.cost;
+                        myValue += GetUnitValue(healedAmount);
+                        myCost += healedAmount.cost;
                     }
                     else
                     {
