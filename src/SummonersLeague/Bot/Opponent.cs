@@ -142,15 +142,15 @@ namespace SummonersLeague.Bot
                 if (castableSpells.Count == 0)
                     break;
 
-                int index = castableSpells[Random.Range(0, castableSpells.Count)];
+                int spellID = castableSpells[Random.Range(0, castableSpells.Count)];
 
-                if (!deck.Contains(index))
+                if (!deck.Contains(spellID))
                 {
-                    deck.Add(index);
+                    deck.Add(spellID);
                 }
 
                 // Removing every drawn id guarantees the loop ends.
-                castableSpells.Remove(index);
+                castableSpells.Remove(spellID);
             }
 
             return deck;

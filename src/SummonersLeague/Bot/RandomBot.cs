@@ -14,9 +14,9 @@ namespace SummonersLeague.Bot
 
         public override void CastSpellCheck()
         {
-            int index = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count)];
-            if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(index))
-                CastSpell(ProfileManager.Instance.xmlParser.Spells[index]);
+            int spellID = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count)];
+            if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(spellID))
+                CastSpell(ProfileManager.Instance.xmlParser.Spells[spellID]);
 
         }
 

@@ -48,10 +48,10 @@ namespace SummonersLeague.Bot
 
             if (noAvailableUnits && (lastTimeSpawned + timeBetweenSpawns < Time.timeSinceLevelLoad) && opponent.PlayerNetwork.deck.Hand.Count > 0)
             {
-                int index = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count)];
-                if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(index))
+                int spellID = opponent.PlayerNetwork.deck.Hand[Random.Range(0, opponent.PlayerNetwork.deck.Hand.Count)];
+                if (ProfileManager.Instance.xmlParser.Spells.ContainsKey(spellID))
                 {
-                    SpellData spellData = ProfileManager.Instance.xmlParser.Spells[index];
+                    SpellData spellData = ProfileManager.Instance.xmlParser.Spells[spellID];
                     CastSpell(spellData);
                 }
             }
